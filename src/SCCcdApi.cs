@@ -47,6 +47,39 @@ namespace spacedeskConsole
             }
         }
         /// <summary>
+        /// Takes a fresh snapshot of the display paths and modes the flags select. On failure the
+        /// cache stays empty and false is returned.
+        /// </summary>
+        public Boolean Query(CCD.Enum.QueryDisplayFlags PathFlags, CCD.Enum.QueryDisplayFlags AdditionalFlags)
+        {
+            Boolean bRet = false;
+            try
+            {
+                Clear();
+                CCD.Enum.QueryDisplayFlags Flags = PathFlags | AdditionalFlags;
+                UInt32 numPathArrayElements = 0;
+                UInt32 numModeInfoArrayElements = 0;
+                if (0 != GetDisplayConfigBufferSizes(Flags, out numPathArrayElements, out numModeInfoArrayElements))
+                {   return false;   }
+
+                DisplayConfigPathInfo[] pathInfoArray = new DisplayConfigPathInfo[numPathArrayElements];
+                DisplayConfigModeInfo[] modeInfoArray = new DisplayConfigModeInfo[numModeInfoArrayElements];
+                if (0 != QueryDisplayConfig(Flags, ref numPathArrayElements, pathInfoArray, ref numModeInfoArrayElements, modeInfoArray, IntPtr.Zero))
+                {   return false;   }
+
+                m_pathInfoArray = pathInfoArray;
+                m_modeInfoArray = modeInfoArray;
+                m_numPathArrayElements = (Int32)numPathArrayElements;
+                m_numModeInfoArrayElements = (Int32)numModeInfoArrayElements;
+                bRet = true;
+            }
+            catch (Exception ex)
+            {
+                SCUtil.DebugTrace("EXCEPTION: SCCcdApi.Query - " + ex.Message);
+            }
+            return bRet;
+        }
+        /// <summary>
         /// True only when exactly one active path has its source at this target's desktop origin,
         /// meaning no other target shares it.
         /// </summary>

@@ -555,7 +555,7 @@ namespace spacedeskConsole
             bool bResult = false;
             try
             {
-                spacedeskConsole.SConsole.Enum.ClientOSType deviceClientType = OSTypeGet(strClient);
+                SConsole.Enum.ClientOSType deviceClientType = OSTypeGet(strClient);
                 // Only Android, iOS and undefined clients can be USB, so every other OS type
                 // reports network.
                 if ((SConsole.Enum.ClientOSType.Android == deviceClientType) ||     // android?
@@ -580,14 +580,14 @@ namespace spacedeskConsole
             return bResult;
         }
 
-        public static spacedeskConsole.SConsole.Enum.ClientOSType OSTypeGet(string strClient)
+        public static SConsole.Enum.ClientOSType OSTypeGet(string strClient)
         {
-            spacedeskConsole.SConsole.Enum.ClientOSType deviceClientType = spacedeskConsole.SConsole.Enum.ClientOSType.Undefined;
+            SConsole.Enum.ClientOSType deviceClientType = SConsole.Enum.ClientOSType.Undefined;
             try
             {
                 object oDeviceType = SCUtilRegistry.RegistryValueGet(Microsoft.Win32.RegistryHive.LocalMachine, SConsole.CONST.REGISTRY_PATH_SPACEDESK_SETTINGS + @"\" + strClient, SConsole.CONST.REGISTRY_VALUE_CLIENT_OS_TYPE);
                 if(null != oDeviceType)
-                    deviceClientType = (spacedeskConsole.SConsole.Enum.ClientOSType)oDeviceType;
+                    deviceClientType = (SConsole.Enum.ClientOSType)oDeviceType;
             }
             catch(Exception e)
             {
@@ -596,14 +596,14 @@ namespace spacedeskConsole
             return deviceClientType;
         }
 
-        public static spacedeskConsole.SConsole.Enum.LicenseType LicenseTypeGet(string strClient)
+        public static SConsole.Enum.LicenseType LicenseTypeGet(string strClient)
         {
-            spacedeskConsole.SConsole.Enum.LicenseType clientLicenseType = spacedeskConsole.SConsole.Enum.LicenseType.None;
+            SConsole.Enum.LicenseType clientLicenseType = SConsole.Enum.LicenseType.None;
             try
             {
                 object oClientLicenseType = SCUtilRegistry.RegistryValueGet(Microsoft.Win32.RegistryHive.LocalMachine, SConsole.CONST.REGISTRY_PATH_SPACEDESK_SETTINGS + @"\" + strClient, SConsole.CONST.REGISTRY_VALUE_CLIENT_LICENSE_TYPE);
                 if (null != oClientLicenseType)
-                    clientLicenseType = (spacedeskConsole.SConsole.Enum.LicenseType)oClientLicenseType;
+                    clientLicenseType = (SConsole.Enum.LicenseType)oClientLicenseType;
             }
             catch (Exception e)
             {

@@ -49,11 +49,11 @@ namespace spacedeskConsole
 
             try
             {
-                finaltext += SCWmiQuery.SecurityProducts(SCConstants.SP_CONST_STR_ANTIVIRUS, "No Third Party Antivirus software detected!", false) + "\n\n";
+                finaltext += SCWmiQuery.SecurityProducts(SConsole.CONST.STR_ANTIVIRUS, "No Third Party Antivirus software detected!", false) + "\n\n";
 
-                finaltext += SCWmiQuery.SecurityProducts(SCConstants.SP_CONST_STR_FIREWALL, "No Third Party Firewall software detected!", false) + "\n\n";
+                finaltext += SCWmiQuery.SecurityProducts(SConsole.CONST.STR_FIREWALL, "No Third Party Firewall software detected!", false) + "\n\n";
 
-                finaltext += SCWmiQuery.SecurityProducts(SCConstants.SP_CONST_STR_ANTISPYWARE, "No Third Party AntiSpyware software detected!", false) + "\n\n";
+                finaltext += SCWmiQuery.SecurityProducts(SConsole.CONST.STR_ANTISPYWARE, "No Third Party AntiSpyware software detected!", false) + "\n\n";
             }
             catch (Exception ex)
             {

@@ -6,6 +6,7 @@ namespace spacedeskConsole
     using System.Net.NetworkInformation;
     using System.Windows.Controls;
     using Microsoft.Win32;
+    using SConsole.Struct;
 
     public partial class SCRightPanelNetwork : System.Windows.Controls.Page
     {
@@ -44,12 +45,12 @@ namespace spacedeskConsole
             {
                 // The two fixed leaf names pick the first two tabs. Any other string is taken as
                 // an adapter name.
-                if (string.Compare(SCConstants.SP_CONST_LEAF_MAIN_NETWORK, strSelectedLeaf) == 0)
+                if (string.Compare(SConsole.CONST.LEAF_MAIN_NETWORK, strSelectedLeaf) == 0)
                 {
                     this.TabNetworkInterfaces.SelectedIndex = 0;
                     this.PrivateNetworkHostInfoShow();
                 }
-                else if (string.Compare(SCConstants.SP_CONST_LEAF_SUB_NETWORK_INTERFACES, strSelectedLeaf) == 0)
+                else if (string.Compare(SConsole.CONST.LEAF_SUB_NETWORK_INTERFACES, strSelectedLeaf) == 0)
                 {
                     this.TabNetworkInterfaces.SelectedIndex = 1;
                 }
@@ -79,7 +80,7 @@ namespace spacedeskConsole
 
                     // Builds below the RS1 constant count as not Windows 10. The flag is shared
                     // through MainWindow.
-                    this.m_MainWindow.bIsWindows10 = (SCConstants.SC_CONST_WINDOWS10_BUILD_14393_VER_1607_RS1 > this.m_OSBuildVersion) ? false : true;
+                    this.m_MainWindow.bIsWindows10 = (SConsole.CONST.WINDOWS10_BUILD_14393_VER_1607_RS1 > this.m_OSBuildVersion) ? false : true;
                 }
             }
             catch(Exception ex)
@@ -196,7 +197,7 @@ namespace spacedeskConsole
                         {
                             bool IsAudioConnected = SCClient.IsAudioConnected(strClientConnected);
                             string strTCPAddress = TcpConnectionInfo.LocalEndPoint + " <==> " + TcpConnectionInfo.RemoteEndPoint;
-                            object ObjectHeaderAudio = SCTreeView.IconCreate((IsAudioConnected) ? SCConstants.SP_CONST_PATH_ICON_CLIENT_AUDIO : SCConstants.SP_CONST_PATH_ICON_CLIENT_CONNECTED, strTCPAddress);
+                            object ObjectHeaderAudio = SCTreeView.IconCreate((IsAudioConnected) ? SConsole.CONST.PATH_ICON_CLIENT_AUDIO : SConsole.CONST.PATH_ICON_CLIENT_CONNECTED, strTCPAddress);
 
                             // An audio client holds a second connection. The entry after it in the
                             // list is taken as the display connection and shown with the plain
@@ -206,7 +207,7 @@ namespace spacedeskConsole
                                 ListTCPConnection.RemoveAt(idxTCP);
                                 TcpConnectionInfo = ListTCPConnection.ElementAt(idxTCP);
                                 strTCPAddress = TcpConnectionInfo.LocalEndPoint + " <==> " + TcpConnectionInfo.RemoteEndPoint;
-                                object ObjectHeader = SCTreeView.IconCreate(SCConstants.SP_CONST_PATH_ICON_CLIENT_CONNECTED, strTCPAddress);
+                                object ObjectHeader = SCTreeView.IconCreate(SConsole.CONST.PATH_ICON_CLIENT_CONNECTED, strTCPAddress);
 
                                 // For version 1.2 only the display connection gets a row.
                                 // Otherwise both the display row and the audio row are added.
@@ -266,8 +267,8 @@ namespace spacedeskConsole
         {
             try
             {
-                string strClientRegPath = SCConstants.SP_CONST_REGISTRY_PATH_SPACEDESK_SETTINGS + @"\" + Client;
-                object objDesc = SCUtilRegistry.RegistryValueGet(RegistryHive.LocalMachine, strClientRegPath, SCConstants.SP_CONST_REGISTRY_VALUE_CLIENT_DESCRIPTION);
+                string strClientRegPath = SConsole.CONST.REGISTRY_PATH_SPACEDESK_SETTINGS + @"\" + Client;
+                object objDesc = SCUtilRegistry.RegistryValueGet(RegistryHive.LocalMachine, strClientRegPath, SConsole.CONST.REGISTRY_VALUE_CLIENT_DESCRIPTION);
                 if (null != objDesc)
                 {
                     return (objDesc.ToString().Contains(IP)) ? true : false;
@@ -289,7 +290,7 @@ namespace spacedeskConsole
             {
                 // Each subkey under the settings key is one client. Only those reported connected
                 // are returned, and any failure gives an empty list.
-                RegistryKey RegKeySettings = SCUtilRegistry.RegistryKeyGet(SCConstants.SP_CONST_REGISTRY_PATH_SPACEDESK_SETTINGS, true);
+                RegistryKey RegKeySettings = SCUtilRegistry.RegistryKeyGet(SConsole.CONST.REGISTRY_PATH_SPACEDESK_SETTINGS, true);
                 string[] arrClientSettings = RegKeySettings.GetSubKeyNames();
                 
                 foreach (string client in arrClientSettings)
@@ -306,29 +307,6 @@ namespace spacedeskConsole
             }
 
             return ListClientConnected;
-        }
-    }
-
-    /// <summary>
-    /// Holds one adapter's display data. NetworkSpeed is in bits per second.
-    /// </summary>
-    public struct NetworkAdapterInfo
-    {
-        public string strName;
-        public string strDesc;
-        public string strIPAddress;
-        public string strNetworkInterfaceType;
-        public long NetworkSpeed;
-        public string strProfile;
-
-        public NetworkAdapterInfo(string name, string desc, string ip, string type, long speed, string profile)
-        {
-            this.strName = name;
-            this.strDesc = desc;
-            this.strIPAddress = ip;
-            this.strNetworkInterfaceType = type;
-            this.NetworkSpeed = speed;
-            this.strProfile = profile;
         }
     }
 }

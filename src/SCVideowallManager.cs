@@ -5,7 +5,6 @@ using System.Windows.Media;
 using System.Windows.Shapes;
 using Microsoft.Win32;
 using System.Threading;
-using spacedeskConsole.Properties;
 
 namespace spacedeskConsole
 {

@@ -6,13 +6,14 @@ namespace SConsole.Enum
     /// Tells the main window which watcher caused the latest tree update. None means no watcher
     /// notification is pending.
     /// </summary>
-    public enum NotificationType : int
+    public enum EventNotificationType : int
     {
         None                                    = 0x00,
         RegistryChange                          = 0x01,
         NetworkChange                           = 0x02,
-        ServerStatusChange                      = 0x03,
+        ServiceStatusChange                     = 0x03,
         DisplaySettingsChange                   = 0x04,
-        DeviceChange                            = 0x05
+        DeviceStatusChange                      = 0x05,
+        PowerModeChange                         = 0x06
     }
 }

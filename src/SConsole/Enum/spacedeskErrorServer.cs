@@ -3,16 +3,16 @@ namespace SConsole.Enum
     /// <summary>
     /// Represents the reasons for disconnection from a spacedesk server.
     /// </summary>
-    public enum spacedeskServerDisconnectReason
+    public enum spacedeskErrorServer
     {
         /// <summary>
         /// Disconnected gracefully.
         /// </summary>
-        DisconnectedGracefully=0,
+        None=0,
         /// <summary>
         /// Error due to insufficient memory.
         /// </summary>
-        ErrorNoMemory,
+        GpuNoMemory,
         /// <summary>
         /// Unspecified error.
         /// </summary>

@@ -1,0 +1,32 @@
+using System.Collections.Generic;
+using System.Net;
+using System.Net.NetworkInformation;
+using System.Net.Sockets;
+using spacedeskConsole;
+using Xunit;
+
+namespace SConsole.Tests
+{
+    public class SCNetworkInterfaceTests : TestBase
+    {
+        [Fact]
+        public void ActiveConnectionsAreThoseOnTheServerPort()
+        {
+            TcpListener listener = new TcpListener(IPAddress.Loopback, int.Parse(CONST.SPACEDESK_TCP_PORT));
+            listener.Start();
+            using (TcpClient client = new TcpClient())
+            {
+                client.Connect(IPAddress.Loopback, int.Parse(CONST.SPACEDESK_TCP_PORT));
+                using (TcpClient accepted = listener.AcceptTcpClient())
+                {
+                    List<TcpConnectionInformation> listConnections = new List<TcpConnectionInformation>();
+                    SCNetworkInterface.ActiveTCPConnectionUpdate(listConnections);
+
+                    Assert.All(listConnections, c => Assert.Contains(CONST.SPACEDESK_TCP_PORT, c.LocalEndPoint.ToString()));
+                    Assert.Contains(listConnections, c => c.LocalEndPoint.Port == int.Parse(CONST.SPACEDESK_TCP_PORT) && c.RemoteEndPoint.Equals(client.Client.LocalEndPoint));
+                }
+            }
+            listener.Stop();
+        }
+    }
+}

@@ -1,0 +1,47 @@
+using Microsoft.Win32;
+using spacedeskConsole;
+using Xunit;
+
+namespace SConsole.Tests
+{
+    public class SCUtilRegistryTests : TestBase
+    {
+        [Fact]
+        public void ValueSetCreatesTheKeyOnlyWhenAsked()
+        {
+            Assert.False(SCUtilRegistry.RegistryValueSet(RegistryHive.LocalMachine, Settings + @"\client1", "Width", 1920, RegistryValueKind.DWord, false));
+            Assert.Null(SCUtilRegistry.RegistryValueGet(RegistryHive.LocalMachine, Settings + @"\client1", "Width"));
+
+            Assert.True(SCUtilRegistry.RegistryValueSet(RegistryHive.LocalMachine, Settings + @"\client1", "Width", 1920, RegistryValueKind.DWord, true));
+            Assert.Equal(1920, SCUtilRegistry.RegistryValueGet(RegistryHive.LocalMachine, Settings + @"\client1", "Width"));
+            Assert.False(SCUtilRegistry.RegistryValueSet(RegistryHive.LocalMachine, Settings + @"\client1", "", 1, RegistryValueKind.DWord, true));
+        }
+
+        [Fact]
+        public void ValueDeleteRemovesTheValueAndKeepsTheKey()
+        {
+            Set("client1", "Width", 1920);
+            Set("client1", "Height", 1080);
+
+            SCUtilRegistry.RegistryValueDelete(RegistryHive.LocalMachine, Settings + @"\client1", "Width");
+
+            Assert.Null(Get("client1", "Width"));
+            Assert.Equal(1080, Get("client1", "Height"));
+        }
+
+        [Fact]
+        public void SubKeysAreCreatedCheckedAndDeletedWithTheirTree()
+        {
+            Assert.True(SCUtilRegistry.RegistrySubKeyCreate(RegistryHive.LocalMachine, Settings + @"\Wall0"));
+            Set(@"Wall0\Volatile", "ClientConnected", 1);
+            Assert.True(SCUtilRegistry.IsSubKeyValid(RegistryHive.LocalMachine, Settings + @"\Wall0"));
+
+            SCUtilRegistry.RegistrySubKeyDelete(RegistryHive.LocalMachine, Settings, "Wall0");
+
+            Assert.False(SCUtilRegistry.IsSubKeyValid(RegistryHive.LocalMachine, Settings + @"\Wall0"));
+            Assert.False(SCUtilRegistry.IsSubKeyValid(RegistryHive.LocalMachine, null));
+            Assert.NotNull(SCUtilRegistry.RegistryKeyGet(Settings));
+            Assert.Null(SCUtilRegistry.RegistryKeyGet(null));
+        }
+    }
+}
