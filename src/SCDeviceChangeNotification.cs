@@ -103,7 +103,7 @@ namespace spacedeskConsole
                         //
                         // Handle Notifier
                         //
-                        m_MainWindow.NotifierType = SConsole.Enum.NotificationType.DeviceChange;
+                        m_MainWindow.m_EventType = SConsole.Enum.EventNotificationType.DeviceStatusChange;
                         m_MainWindow.m_TreeViewManager.Update();
                     }
                 }));

@@ -73,7 +73,7 @@ namespace spacedeskConsole
                     //
                     // Handle Notifier
                     //
-                    m_MainWindow.NotifierType = SConsole.Enum.NotificationType.DisplaySettingsChange;
+                    m_MainWindow.m_EventType = SConsole.Enum.EventNotificationType.DisplaySettingsChange;
                     m_MainWindow.WindowStateHandleUponDisplaySettingsChange();
                     m_MainWindow.m_TreeViewManager.Update();
                 }));

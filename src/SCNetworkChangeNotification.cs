@@ -76,7 +76,7 @@ namespace spacedeskConsole
                     //
                     // Handle Notifier
                     //
-                    m_MainWindow.NotifierType = SConsole.Enum.NotificationType.NetworkChange;
+                    m_MainWindow.m_EventType = SConsole.Enum.EventNotificationType.NetworkChange;
                     m_MainWindow.m_TreeViewManager.Update();
                     // The version check runs after the tree update, on the UI thread, inside the
                     // same Invoke call.

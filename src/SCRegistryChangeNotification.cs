@@ -83,7 +83,7 @@ namespace spacedeskConsole
                     //
                     // Handle Notifier
                     //
-                    m_MainWindow.NotifierType = SConsole.Enum.NotificationType.RegistryChange;
+                    m_MainWindow.m_EventType = SConsole.Enum.EventNotificationType.RegistryChange;
                     m_MainWindow.m_TreeViewManager.Update();
                 }));
             }

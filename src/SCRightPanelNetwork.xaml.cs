@@ -211,7 +211,7 @@ namespace spacedeskConsole
 
                                 // For version 1.2 only the display connection gets a row.
                                 // Otherwise both the display row and the audio row are added.
-                                if (SCUtil.IsSpacedeskCurrentVersion1_2())
+                                if (SCSettings.IsSpacedeskCurrentVersion1_2())
                                 {
                                     this.TreeTcpConnection.Items.Add(this.PrivateTreeViewItemSet(ObjectHeader));
                                 }
@@ -290,7 +290,7 @@ namespace spacedeskConsole
             {
                 // Each subkey under the settings key is one client. Only those reported connected
                 // are returned, and any failure gives an empty list.
-                RegistryKey RegKeySettings = SCUtilRegistry.RegistryKeyGet(SConsole.CONST.REGISTRY_PATH_SPACEDESK_SETTINGS, true);
+                RegistryKey RegKeySettings = SCUtilRegistry.RegistryKeyGet(SConsole.CONST.REGISTRY_PATH_SPACEDESK_SETTINGS);
                 string[] arrClientSettings = RegKeySettings.GetSubKeyNames();
                 
                 foreach (string client in arrClientSettings)

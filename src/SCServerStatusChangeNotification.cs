@@ -86,7 +86,7 @@ namespace spacedeskConsole
                     //
                     // Handle Notifier
                     //
-                    m_MainWindow.NotifierType = SConsole.Enum.NotificationType.ServerStatusChange;
+                    m_MainWindow.m_EventType = SConsole.Enum.EventNotificationType.ServiceStatusChange;
                     m_MainWindow.m_TreeViewManager.Update();
                 }));
             }

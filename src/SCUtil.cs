@@ -986,6 +986,26 @@ namespace spacedeskConsole
         }
 
         /// <summary>
+        /// Compares the first version number found in each text, e.g. the download page against
+        /// the installed file version; false when either text holds none.
+        /// </summary>
+        public static bool IsVersionNewer(string strText, string strThanText)
+        {
+            try
+            {
+                string strVersion = GetVersionString(strText);
+                string strThanVersion = GetVersionString(strThanText);
+                if ((0 < strVersion.Length) && (0 < strThanVersion.Length))
+                    return (new Version(strVersion) > new Version(strThanVersion));
+            }
+            catch (System.Exception ex)
+            {
+                SCUtil.DebugTrace("EXCEPTION: IsVersionNewer - " + ex.Message);
+            }
+            return false;
+        }
+
+        /// <summary>
         /// Returns an empty string when the architecture could not be read. Otherwise, because the
         /// architecture falls back to X64, an unrecognised system type gets the 64-bit link.
         /// </summary>

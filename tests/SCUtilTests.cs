@@ -36,5 +36,25 @@ namespace SConsole.Tests
             Assert.Equal("10.0.19045.1", SCUtil.GetVersionString("10.0.19045.1"));
             Assert.Equal(string.Empty, SCUtil.GetVersionString("v2.1"));
         }
+
+        [Fact]
+        public void DownloadPageVersionIsComparedWithTheInstalledOne()
+        {
+            string strPage = "<h2>Windows 10/11</h2><p>Version 2.1.18 BETA</p>";
+            Assert.True(SCUtil.IsVersionNewer(strPage, "2.1.17.0"));
+            Assert.True(SCUtil.IsVersionNewer(strPage, "2.0.40"));
+            Assert.False(SCUtil.IsVersionNewer(strPage, "2.1.18.0"));
+            Assert.False(SCUtil.IsVersionNewer(strPage, "10.0.1"));
+            Assert.False(SCUtil.IsVersionNewer(strPage, "---"));
+            Assert.False(SCUtil.IsVersionNewer("offline", "2.1.17.0"));
+        }
+
+        [Fact]
+        public void RestartArgumentsStayOneWordEach()
+        {
+            Assert.DoesNotContain(' ', CONST.APP_ARG_RESTART_AS_ADMIN_SHOW_DIAG);
+            Assert.DoesNotContain(' ', CONST.APP_ARG_RESTART_AS_ADMIN_SHOW_DEFAULT);
+            Assert.NotEqual(CONST.APP_ARG_RESTART_AS_ADMIN_SHOW_DIAG, CONST.APP_ARG_RESTART_AS_ADMIN_SHOW_DEFAULT);
+        }
     }
 }
