@@ -183,6 +183,7 @@ namespace spacedeskConsole
                 || (0 == string.Compare(SConsole.CONST.LEAF_SUB_CONNECTIONS_PREVIOUS, strSubKeyName))
                 || (0 == string.Compare(SConsole.CONST.LEAF_MAIN_CONTROL, strSubKeyName))
                 || (0 == string.Compare(SConsole.CONST.LEAF_SUB_UNASSIGNED, strSubKeyName))
+                || (0 == string.Compare(SConsole.CONST.LEAF_MAIN_VIDEOWALL, 0, strSubKeyName, 0, SConsole.CONST.LEAF_MAIN_VIDEOWALL.Length))
                 || (0 == string.Compare(SConsole.CONST.LEAF_SUB_VIDEOWALLS, 0, strSubKeyName, 0, 10)))
                 {
                     // Names starting with "Video Wall" are accepted above, but exactly "Video

@@ -292,8 +292,8 @@ namespace spacedeskConsole
         {
             try {
                 // LAN and USB lists match on prefix, so a Uid that starts with either constant
-                // qualifies. The previous-connections list below needs an exact match. Lists with
-                // fewer than two children are left unsorted.
+                // qualifies. The previous-connections and unassigned lists below need an exact
+                // match. Lists with fewer than two children are left unsorted.
                 if ((0 == String.Compare(ParentNode.Uid, 0, SConsole.CONST.LEAF_SUB_CONNECTIONS_LAN, 0, SConsole.CONST.LEAF_SUB_CONNECTIONS_LAN.Length) && 1 < ParentNode.Items.Count) ||
                     (0 == String.Compare(ParentNode.Uid, 0, SConsole.CONST.LEAF_SUB_CONNECTIONS_USB, 0, SConsole.CONST.LEAF_SUB_CONNECTIONS_USB.Length) && 1 < ParentNode.Items.Count)
                    )
@@ -306,7 +306,7 @@ namespace spacedeskConsole
                     ParentNode.Items.SortDescriptions.Add(new SortDescription("Uid", bIsAscending ? ListSortDirection.Ascending : ListSortDirection.Descending));
                 }
 
-                if (0 == String.Compare(ParentNode.Uid, SConsole.CONST.LEAF_SUB_CONNECTIONS_PREVIOUS) && 1 < ParentNode.Items.Count) {
+                if ((0 == String.Compare(ParentNode.Uid, SConsole.CONST.LEAF_SUB_CONNECTIONS_PREVIOUS) || 0 == String.Compare(ParentNode.Uid, SConsole.CONST.LEAF_SUB_UNASSIGNED)) && 1 < ParentNode.Items.Count) {
                     ParentNode.Items.SortDescriptions.Clear();
                     ParentNode.Items.SortDescriptions.Add(new SortDescription("Uid", bIsAscending ? ListSortDirection.Ascending : ListSortDirection.Descending));
                 }

@@ -24,6 +24,7 @@ namespace spacedeskConsole
         object              m_LeafItemSystemInformation;
         object              m_LeafItemIncompatibleProducts;
         object              m_LeafItemFirewallroducts;
+        object              m_LeafItemTroubleshoot;
 
         bool                _bVideowallInit = false;
         bool                m_bInitialized = false;
@@ -225,10 +226,8 @@ namespace spacedeskConsole
             {
                 System.Threading.Tasks.Task.Run(() =>
                 {
-                    TreeViewItem    tvNetworkAdapters = m_LeafItemNetAdapters as TreeViewItem;
-                    // Passes whether any adapter leaf exists now, so the header keeps its
-                    // available or unavailable state while the status part is refreshed.
-                    PrivateUpdateNetworkAdapterLeaf((0 < tvNetworkAdapters.Items.Count));
+                    // Rebuilds the adapter leaves along with the header's status.
+                    PrivateNetworkInterfaceUpdate();
 
                     PrivateAndroidUsbDriverStatusUpdate();
                     PrivateiOSUsbCableDriverUpdate();
@@ -330,9 +329,9 @@ namespace spacedeskConsole
 
                 TreeViewMain.Items.Refresh();
                 m_MainWindow.m_EventType = SConsole.Enum.EventNotificationType.None;
-                // Set last, so the first pass in PrivateClientConnectionUpdate still sees false
-                // and does its one-time cleanup.
-                m_bInitialized = true;
+                // Queued behind the work PrivateConnectionsUpdate queued, so the first pass in
+                // PrivateClientConnectionUpdate still sees false and does its one-time cleanup.
+                Application.Current.Dispatcher.BeginInvoke(new System.Action(() => { m_bInitialized = true; }));
             }
             catch (Exception Ex)
             {
@@ -399,7 +398,8 @@ namespace spacedeskConsole
         {
             try
             {
-                PrivateVideowallTreeItemStatusUpdate(true);
+                // Rebuilds the walls and Unassigned under the Video Wall node along with its status.
+                PrivateConnectionsUpdate();
             }
             catch (Exception Ex)
             {
@@ -641,6 +641,9 @@ namespace spacedeskConsole
 
                     m_LeafItemIncompatibleProducts = SCTreeView.ItemInitialize(this, SConsole.CONST.PATH_ICON_DIAGNOSTIC, SConsole.CONST.LEAF_SUB_INCOMPATIBLE_PRODUCTS, false, false);
                     SCTreeView.ItemAdd(this, m_LeafItemDiagnostics, m_LeafItemIncompatibleProducts, null, false);
+
+                    m_LeafItemTroubleshoot         = SCTreeView.ItemInitialize(this, SConsole.CONST.PATH_ICON_DIAGNOSTIC, SConsole.CONST.LEAF_SUB_TROUBLESHOOT,          false, false);
+                    SCTreeView.ItemAdd(this, m_LeafItemDiagnostics, m_LeafItemTroubleshoot, null, false);
                 }
 
                 m_LeafItemVideowall = SCTreeView.ItemInitialize(this, SConsole.CONST.PATH_ICON_WALL, SConsole.CONST.LEAF_MAIN_VIDEOWALL, true, false);
@@ -896,7 +899,7 @@ namespace spacedeskConsole
                     var isSelected = (m_LeafItemDiagnostics as TreeViewItem).IsSelected;
                     m_LeafItemDiagnostics = SCTreeView.ItemInitialize(this, SConsole.CONST.PATH_ICON_DIAGNOSTIC, strDiagnosticsHeaderWithStatus, false, isSelected);
                     // Position 3 among the root nodes; replacing the node drops its children, so
-                    // the three sub-nodes are added again below.
+                    // the four sub-nodes are added again below.
                     SCTreeView.ItemUpdate(this, null, m_LeafItemDiagnostics, 3, true);
 
                     m_LeafItemSystemInformation = SCTreeView.ItemInitialize(this, SConsole.CONST.PATH_ICON_DIAGNOSTIC, SConsole.CONST.LEAF_SUB_SYSTEM_INFORMATION, false, false);
@@ -907,6 +910,9 @@ namespace spacedeskConsole
 
                     m_LeafItemIncompatibleProducts = SCTreeView.ItemInitialize(this, SConsole.CONST.PATH_ICON_DIAGNOSTIC, SConsole.CONST.LEAF_SUB_INCOMPATIBLE_PRODUCTS, false, false);
                     SCTreeView.ItemAdd(this, m_LeafItemDiagnostics, m_LeafItemIncompatibleProducts, null, false);
+
+                    m_LeafItemTroubleshoot = SCTreeView.ItemInitialize(this, SConsole.CONST.PATH_ICON_DIAGNOSTIC, SConsole.CONST.LEAF_SUB_TROUBLESHOOT, false, false);
+                    SCTreeView.ItemAdd(this, m_LeafItemDiagnostics, m_LeafItemTroubleshoot, null, false);
 
                     // Reselects the rebuilt node and reloads its page so the right panel does not
                     // keep showing the replaced item.
@@ -1267,7 +1273,7 @@ namespace spacedeskConsole
 
                 //an exception happends when mistakenly update with the same UID
                 if (false == TreeViewMain.Items.Cast<TreeViewItem>().Any(TreeViewItem => TreeViewItem.Uid.ToString() == strItem)
-                    && false == (ParentItemForClient as TreeViewItem).Items.Contains(ClientLeaf))
+                    && false == (ParentItemForClient as TreeViewItem).Items.Cast<TreeViewItem>().Any(TreeViewItem => TreeViewItem.Uid == strHeader))
                 {
                     SCTreeView.ItemAdd(this, ParentItemForClient, ClientLeaf, strHeader, false);
                     return true;
@@ -1365,7 +1371,7 @@ namespace spacedeskConsole
                 }
 
                 //vw
-                if (0 == string.Compare(SConsole.CONST.LEAF_MAIN_VIDEOWALL, strTreeItem))
+                if (0 == string.Compare(SConsole.CONST.LEAF_MAIN_VIDEOWALL, 0, strTreeItem, 0, SConsole.CONST.LEAF_MAIN_VIDEOWALL.Length))
                 {
                     if (SCVideowall.HasWall())
                     {

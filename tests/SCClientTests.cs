@@ -78,6 +78,7 @@ namespace SConsole.Tests
             Assert.True(SCClient.IsValidForContextMenu(CONST.LEAF_SUB_CONNECTIONS_USB + "( 1 connected)"));
             Assert.True(SCClient.IsValidForContextMenu("Video Wall2"));
             Assert.False(SCClient.IsValidForContextMenu("Video Wall0"));
+            Assert.True(SCClient.IsValidForContextMenu(CONST.LEAF_MAIN_VIDEOWALL + " (ON)"));
             Assert.False(SCClient.IsValidForContextMenu("client4"));
         }
 
