@@ -49,6 +49,8 @@ namespace spacedeskConsole
 
 		public void Load(MainWindow WndMain)
 		{
+			// Load runs again on every tree update; its own assignments are no user edits.
+			this.m_bIsOnInit = true;
 			try
 			{
 				var enabledColor = new SolidColorBrush(Colors.Green); 
@@ -64,7 +66,8 @@ namespace spacedeskConsole
 				// Password, Encryption 
 				CbEncryption.Foreground = commonTextColor;
 				CbEncryption.BorderBrush = borderColor;
-				CbEncryption.IsChecked = SCSettings.IsEncryptionEnabled();
+				this.m_CurrentSettingsEncryption = SCSettings.IsEncryptionEnabled();
+				CbEncryption.IsChecked = this.m_CurrentSettingsEncryption;
 				CbEncryption.IsEnabled = bSpacedeskIsRunning;
 				TbPassword.IsEnabled = bSpacedeskIsRunning;
 				TbPassword.BorderBrush = borderColor;
@@ -124,6 +127,7 @@ namespace spacedeskConsole
 			catch (Exception Ex) { 
 				SCUtil.DebugTrace("EXCEPTION: SCRightPanelControl.Load! " + Ex.Message);
 			}
+			this.m_bIsOnInit = false;
 		}	// Load
 
 
@@ -426,10 +430,17 @@ namespace spacedeskConsole
 					this.EncryptionPasswordSet_();
 					return;
 				}
-				else if (!string.IsNullOrEmpty(m_strCurrentPassword) && !m_strCurrentPassword.Equals(strText) && SCSettings.IsSpacedeskServerRunning() && CbEncryption.IsChecked.GetValueOrDefault())
+				else if (!m_bIsOnInit && !string.IsNullOrEmpty(m_strCurrentPassword) && !m_strCurrentPassword.Equals(strText))
 				{
-					SCSettings.spacedeskServerStartStop(false);
-					SCSettings.spacedeskServerStartStop(true);
+					// A typed password is stored, and the server restarts with it when encryption
+					// is on.
+					SCUtilRegistry.RegistryValueSet(RegistryHive.LocalMachine, CONST.REGISTRY_PATH_SPACEDESK_SETTINGS_SERVICE, CONST.REGISTRY_VALUE_ENCRYPTION_PASSWORD,
+						strText, RegistryValueKind.String, true);
+					if (SCSettings.IsSpacedeskServerRunning() && CbEncryption.IsChecked.GetValueOrDefault())
+					{
+						SCSettings.spacedeskServerStartStop(false);
+						SCSettings.spacedeskServerStartStop(true);
+					}
 				}
 
 				m_strCurrentPassword = tb.Text;
