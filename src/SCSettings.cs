@@ -579,11 +579,11 @@ namespace spacedeskConsole
             {
                 // Resets the feature flags to their defaults by removing them, so each getter
                 // falls back to its missing-value default.
-                SCUtilRegistry.RegistrySubKeyDelete(RegistryHive.LocalMachine, SConsole.CONST.REGISTRY_PATH_SPACEDESK_SETTINGS_SERVICE, SConsole.CONST.REGISTRY_VALUE_ENCRYPTION_SSL_ENABLED);
-                SCUtilRegistry.RegistrySubKeyDelete(RegistryHive.LocalMachine, SConsole.CONST.REGISTRY_PATH_SPACEDESK_SETTINGS_SERVICE, SConsole.CONST.REGISTRY_VALUE_NETWORK_CONNECTION_ENABLED);
-                SCUtilRegistry.RegistrySubKeyDelete(RegistryHive.LocalMachine, SConsole.CONST.REGISTRY_PATH_SPACEDESK_SETTINGS_SERVICE, SConsole.CONST.REGISTRY_VALUE_ANDROID_USB_CONTROL);
-                SCUtilRegistry.RegistrySubKeyDelete(RegistryHive.LocalMachine, SConsole.CONST.REGISTRY_PATH_SPACEDESK_SETTINGS_SERVICE, SConsole.CONST.REGISTRY_VALUE_IOS_USB_CONTROL);
-                SCUtilRegistry.RegistrySubKeyDelete(RegistryHive.LocalMachine, SConsole.CONST.REGISTRY_PATH_SPACEDESK_SETTINGS_SERVICE, SConsole.CONST.REGISTRY_VALUE_VIDEOWALL_ENABLED);
+                SCUtilRegistry.RegistryValueDelete(RegistryHive.LocalMachine, SConsole.CONST.REGISTRY_PATH_SPACEDESK_SETTINGS_SERVICE, SConsole.CONST.REGISTRY_VALUE_ENCRYPTION_SSL_ENABLED);
+                SCUtilRegistry.RegistryValueDelete(RegistryHive.LocalMachine, SConsole.CONST.REGISTRY_PATH_SPACEDESK_SETTINGS_SERVICE, SConsole.CONST.REGISTRY_VALUE_NETWORK_CONNECTION_ENABLED);
+                SCUtilRegistry.RegistryValueDelete(RegistryHive.LocalMachine, SConsole.CONST.REGISTRY_PATH_SPACEDESK_SETTINGS_SERVICE, SConsole.CONST.REGISTRY_VALUE_ANDROID_USB_CONTROL);
+                SCUtilRegistry.RegistryValueDelete(RegistryHive.LocalMachine, SConsole.CONST.REGISTRY_PATH_SPACEDESK_SETTINGS_SERVICE, SConsole.CONST.REGISTRY_VALUE_IOS_USB_CONTROL);
+                SCUtilRegistry.RegistryValueDelete(RegistryHive.LocalMachine, SConsole.CONST.REGISTRY_PATH_SPACEDESK_SETTINGS_SERVICE, SConsole.CONST.REGISTRY_VALUE_VIDEOWALL_ENABLED);
             }
             catch (Exception exception)
             {
@@ -596,8 +596,8 @@ namespace spacedeskConsole
          */
         public static int ConnectionLossDelayGet(int nDefaultValue)
         {
-            // A missing value is written back with the caller's default and that default is
-            // returned unchanged.
+            // A missing value is written back with the caller's default, in milliseconds, and that
+            // default is returned unchanged.
             int intValue= nDefaultValue;
             try
             {
@@ -618,7 +618,7 @@ namespace spacedeskConsole
                 }
                 else
                 {
-                    SCUtilRegistry.RegistryValueSet(RegistryHive.LocalMachine, SConsole.CONST.REGISTRY_PATH_SPACEDESK_SETTINGS_SERVICE, SConsole.CONST.REGISTRY_VALUE_CONNECTION_LOSS_DELAY_MS, nDefaultValue, RegistryValueKind.DWord, false);
+                    SCUtilRegistry.RegistryValueSet(RegistryHive.LocalMachine, SConsole.CONST.REGISTRY_PATH_SPACEDESK_SETTINGS_SERVICE, SConsole.CONST.REGISTRY_VALUE_CONNECTION_LOSS_DELAY_MS, nDefaultValue * 1000, RegistryValueKind.DWord, false);
                 }
             }
             catch (Exception exception)

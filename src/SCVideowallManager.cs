@@ -111,9 +111,9 @@ namespace spacedeskConsole
                         SCUtil.DebugTrace("Wall: " + strClientId + " deleted!");
                     }
                 }
-                SCUtilRegistry.RegistrySubKeyDelete(RegistryHive.LocalMachine, SConsole.CONST.REGISTRY_PATH_SPACEDESK_SETTINGS, SConsole.CONST.REGISTRY_VALUE_VIDEOWALL_DISCONNECT_DELAY);
-                SCUtilRegistry.RegistrySubKeyDelete(RegistryHive.LocalMachine, SConsole.CONST.REGISTRY_PATH_SPACEDESK_SETTINGS, SConsole.CONST.REGISTRY_VALUE_VIDEOWALL_ENABLED);
-                SCUtilRegistry.RegistrySubKeyDelete(RegistryHive.LocalMachine, SConsole.CONST.REGISTRY_PATH_SPACEDESK_SETTINGS_SERVICE, SConsole.CONST.REGISTRY_VALUE_VIDEOWALL_ENABLED);
+                SCUtilRegistry.RegistryValueDelete(RegistryHive.LocalMachine, SConsole.CONST.REGISTRY_PATH_SPACEDESK_SETTINGS, SConsole.CONST.REGISTRY_VALUE_VIDEOWALL_DISCONNECT_DELAY);
+                SCUtilRegistry.RegistryValueDelete(RegistryHive.LocalMachine, SConsole.CONST.REGISTRY_PATH_SPACEDESK_SETTINGS, SConsole.CONST.REGISTRY_VALUE_VIDEOWALL_ENABLED);
+                SCUtilRegistry.RegistryValueDelete(RegistryHive.LocalMachine, SConsole.CONST.REGISTRY_PATH_SPACEDESK_SETTINGS_SERVICE, SConsole.CONST.REGISTRY_VALUE_VIDEOWALL_ENABLED);
             }
             catch (Exception ex)
             {
@@ -170,9 +170,23 @@ namespace spacedeskConsole
             {
                 if (null != m_WallPreview)
                 {
-                    // Only drops the reference without closing the window, so the next
-                    // WallPreviewShow builds a fresh one.
+                    // The reference goes first, since closing calls back here from the window's
+                    // OnClosing; the close runs on the window's thread, as callers may not, and
+                    // finds the window already gone when it was that call.
+                    SCWndWallPreview WallPreview = m_WallPreview;
                     m_WallPreview = null;
+                    WallPreview.Dispatcher.BeginInvoke(new Action(() =>
+                    {
+                        try
+                        {
+                            if (WallPreview.IsVisible)
+                                WallPreview.Close();
+                        }
+                        catch (Exception ex)
+                        {
+                            SCUtil.DebugTrace("EXCEPTION: SCVideowallManager.WallPreviewWindowClose - " + ex.Message);
+                        }
+                    }));
                 }
             }
             catch (Exception ex)
@@ -339,8 +353,8 @@ namespace spacedeskConsole
 
                         double x = SCWallRectangle.ClientRectOriginCalculate(SCUtilRegistry.RegistryValueGet(RegistryHive.LocalMachine, SConsole.CONST.REGISTRY_PATH_SPACEDESK_SETTINGS + "\\" + clientId, SConsole.CONST.REGISTRY_VALUE_ORIGIN_X), strWallWidth, ConnectionsWindow.VideowallRectDefault.Width);
                         double y = SCWallRectangle.ClientRectOriginCalculate(SCUtilRegistry.RegistryValueGet(RegistryHive.LocalMachine, SConsole.CONST.REGISTRY_PATH_SPACEDESK_SETTINGS + "\\" + clientId, SConsole.CONST.REGISTRY_VALUE_ORIGIN_Y), strWallHeight, ConnectionsWindow.VideowallRectDefault.Height);
-                        Canvas.SetLeft(rcClient, x + Canvas.GetTop(ConnectionsWindow.VideowallRectDefault));
-                        Canvas.SetTop(rcClient, y + Canvas.GetLeft(ConnectionsWindow.VideowallRectDefault));
+                        Canvas.SetLeft(rcClient, x + Canvas.GetLeft(ConnectionsWindow.VideowallRectDefault));
+                        Canvas.SetTop(rcClient, y + Canvas.GetTop(ConnectionsWindow.VideowallRectDefault));
                         
                         ConnectionsWindow.CanvasWallDisplay.Children.Add(rcClient);
 

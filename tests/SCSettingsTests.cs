@@ -42,11 +42,30 @@ namespace SConsole.Tests
         }
 
         [Fact]
-        public void CloseDelayDefaultIsWrittenWhenMissing()
+        public void MissingDelaysAreWrittenWithTheDefaultInTheirUnit()
         {
-            Microsoft.Win32.Registry.LocalMachine.CreateSubKey(Settings).Dispose();
+            Microsoft.Win32.Registry.LocalMachine.CreateSubKey(Settings + @"\Service").Dispose();
             Assert.Equal(3, SCSettings.ConnectionCloseDelayGet(3));
             Assert.Equal(3, Get("", CONST.REGISTRY_VALUE_VIDEOWALL_DISCONNECT_DELAY));
+
+            Assert.Equal(10, SCSettings.ConnectionLossDelayGet(10));
+            Assert.Equal(10000, Get("Service", CONST.REGISTRY_VALUE_CONNECTION_LOSS_DELAY_MS));
+            Assert.Equal(10, SCSettings.ConnectionLossDelayGet(5));
+        }
+
+        [Fact]
+        public void ClearRemovesTheFeatureFlags()
+        {
+            Set("Service", CONST.REGISTRY_VALUE_ENCRYPTION_SSL_ENABLED, 1);
+            Set("Service", CONST.REGISTRY_VALUE_NETWORK_CONNECTION_ENABLED, 0);
+            Set("Service", CONST.REGISTRY_VALUE_CONNECTION_LOSS_DELAY_MS, 5000);
+
+            SCSettings.Clear();
+
+            Assert.False(SCSettings.IsEncryptionEnabled());
+            Assert.True(SCSettings.IsNetworkConnectionEnabled());
+            Assert.Null(Get("Service", CONST.REGISTRY_VALUE_ENCRYPTION_SSL_ENABLED));
+            Assert.Equal(5000, Get("Service", CONST.REGISTRY_VALUE_CONNECTION_LOSS_DELAY_MS));
         }
 
         [Fact]
