@@ -141,8 +141,8 @@ namespace spacedeskConsole
                     ifindex = strList.IndexOf(strNetCat, ifindex);
                     ifindex = strList.IndexOf(": ", ifindex);
 
-                    int codelen = 7;
-                    strProfile = strList.Substring(ifindex + 2, codelen);
+                    // The category runs to the end of its line, e.g. "Public" or "DomainAuthenticated".
+                    strProfile = strList.Substring(ifindex + 2).Split('\r', '\n')[0].Trim();
                 }
             }
             catch (Exception ex)

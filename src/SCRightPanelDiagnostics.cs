@@ -19,6 +19,8 @@ namespace spacedeskConsole
         bool m_IsDiagCollectionStarted;
         MainWindow m_WindowMain = null;
         bool m_bFileSystemPublicDownloadWatcher;
+        // Kept for the page's lifetime: a disposed watcher reports nothing.
+        FileSystemWatcher m_DebugViewWatcher;
 
         public SCRightPanelDiagnostics(MainWindow WindowMain, string strSelectedLeaf)
         {
@@ -793,7 +795,7 @@ namespace spacedeskConsole
                 string strOut = SCUtil.CommandProcessExecute(strFileName, strArgs);
                 if ("0" != strOut)
                 {
-                    string strFrom = CONST.SP_BIN_DXDIAG + " /dontskip /whql:off /t" + strSavedLogFilePath;
+                    string strFrom = CONST.SP_BIN_DXDIAG + " /dontskip /whql:off /t " + strSavedLogFilePath;
                     SCUtil.CommandTempExecute(CONST.SP_PATH_PUBLIC + "temp_save_dxdiag.cmd", strFrom);
 
                     // file not created ... create explicitly for debug purposes
@@ -987,7 +989,7 @@ namespace spacedeskConsole
             bool bWatcherCreated = false;
             try
             {
-                using (FileSystemWatcher watcher = new FileSystemWatcher(CONST.SP_PATH_DOWNLOAD_DEFAULT))
+                FileSystemWatcher watcher = m_DebugViewWatcher = new FileSystemWatcher(CONST.SP_PATH_DOWNLOAD_DEFAULT);
                 {
                     watcher.NotifyFilter = NotifyFilters.Attributes
                                          | NotifyFilters.CreationTime

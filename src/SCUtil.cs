@@ -290,7 +290,7 @@ namespace spacedeskConsole
                         case ServiceControllerStatus.StartPending:
                             strServiceStatus = "StartPending"; break;
                         case ServiceControllerStatus.ContinuePending:
-                            strServiceStatus = "StartPending"; break;
+                            strServiceStatus = "ContinuePending"; break;
                         case ServiceControllerStatus.PausePending:
                             strServiceStatus = "PausePending"; break;
                         case ServiceControllerStatus.Paused:
@@ -828,7 +828,7 @@ namespace spacedeskConsole
                     case 31:
                         strErrorCode = "This device is not working properly because Windows cannot load the drivers required for this device. (Code 31)"; break;
                     case 32:
-                        strErrorCode = "This device is not working properly because Windows cannot load the drivers required for this device. (Code 31)"; break;
+                        strErrorCode = "A driver (service) for this device has been disabled. An alternate driver may be providing this functionality. (Code 32)"; break;
                     case 33:
                         strErrorCode = "Windows cannot determine which resources are required for this device. (Code 33)"; break;
                     case 34:

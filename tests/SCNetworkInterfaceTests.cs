@@ -10,6 +10,18 @@ namespace SConsole.Tests
     public class SCNetworkInterfaceTests : TestBase
     {
         [Fact]
+        public void ProfileIsTheWholeNetworkCategoryOfTheAdapter()
+        {
+            string strProfiles = "Network Connection Profile\r\n\r\n"
+                + "Name             : Office\r\nInterfaceAlias   : Ethernet\r\nInterfaceIndex   : 12\r\nNetworkCategory  : DomainAuthenticated\r\nIPv4Connectivity : Internet\r\n\r\n"
+                + "Name             : Hotel\r\nInterfaceAlias   : Wi-Fi\r\nInterfaceIndex   : 7\r\nNetworkCategory  : Public\r\nIPv4Connectivity : Internet\r\n";
+
+            Assert.Equal("DomainAuthenticated", SCNetworkInterface.NetProfileGet(strProfiles, "Ethernet"));
+            Assert.Equal("Public", SCNetworkInterface.NetProfileGet(strProfiles, "Wi-Fi"));
+            Assert.Equal(string.Empty, SCNetworkInterface.NetProfileGet(strProfiles, "Bluetooth"));
+        }
+
+        [Fact]
         public void ActiveConnectionsAreThoseOnTheServerPort()
         {
             TcpListener listener = new TcpListener(IPAddress.Loopback, int.Parse(CONST.SPACEDESK_TCP_PORT));

@@ -25,6 +25,8 @@ namespace SConsole.Tests
             Assert.Equal("Unknown Rotation", SCUtil.DisplayOrientationGet((CCD.Enum.DisplayConfigRotation)9));
             Assert.Equal("This device is working properly.", SCUtil.ErrorCodeToString("0"));
             Assert.EndsWith("(Code 43)", SCUtil.ErrorCodeToString("43"));
+            Assert.EndsWith("(Code 31)", SCUtil.ErrorCodeToString("31"));
+            Assert.EndsWith("(Code 32)", SCUtil.ErrorCodeToString("32"));
             Assert.Equal("Unknown Error Code", SCUtil.ErrorCodeToString("2"));
             Assert.Equal(string.Empty, SCUtil.ErrorCodeToString("x"));
         }
