@@ -82,7 +82,7 @@ namespace spacedeskConsole
                 m_ProgressBarTimer.Tick += ProgressBarTimer_Tick;
                 m_TreeViewManager = new SCTreeViewManager(this);
 
-                PrivateInstanceEventSubscribe(EventNotificationType.RegistryChange, "'" + CONST.REGISTRY_PATH_SOFTWARE_ZENMELIX.Replace(@"\", @"\\") + "'");
+                PrivateInstanceEventSubscribe(EventNotificationType.RegistryChange, "'" + CONST.REGISTRY_PATH_SPACEDESK_SETTINGS.Replace(@"\", @"\\") + "'");
                 PrivateInstanceEventSubscribe(EventNotificationType.ServiceStatusChange, CONST.SERVICE_NAME_SPACEDESK);
                 PrivateInstanceEventSubscribe(EventNotificationType.DeviceStatusChange, CONST.SPACEDESK_DEVICE_NAME_ANDROID_CONTROL);
                 PrivateSystemEventSubscribe(EventNotificationType.DisplaySettingsChange);

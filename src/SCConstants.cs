@@ -44,8 +44,12 @@ namespace SConsole
         /// </summary>
         public static string REGISTRY_PATH_SOFTWARE_ZENMELIX = @"SOFTWARE\zenmelix";
         public static string REGISTRY_PATH_SPACEDESK_SETTINGS = @"SOFTWARE\zenmelix\spacedesk";
-        public static string REGISTRY_PATH_SPACEDESK_SETTINGS_SERVICE = REGISTRY_PATH_SPACEDESK_SETTINGS + @"\Service";
-        public static string REGISTRY_PATH_SPACEDESK_SETTINGS_SERVER = REGISTRY_PATH_SPACEDESK_SETTINGS + @"\Server";
+        /// <summary>
+        /// The settings the service reads and the server's start type sit beside the client
+        /// settings, outside the tree the console watches, which it rewrites on each page load.
+        /// </summary>
+        public static string REGISTRY_PATH_SPACEDESK_SETTINGS_SERVICE = REGISTRY_PATH_SOFTWARE_ZENMELIX + @"\spacedeskService";
+        public static string REGISTRY_PATH_SPACEDESK_SETTINGS_SERVER = REGISTRY_PATH_SOFTWARE_ZENMELIX + @"\spacedeskServer";
         /// <summary>
         /// Same subkey as the machine settings, opened under HKEY_CURRENT_USER for per-user options.
         /// </summary>

@@ -58,7 +58,7 @@ namespace SConsole.Tests
         {
             Client(Guid1, "Tablet", ClientOSType.Android, true);
             Set("wall0", CONST.REGISTRY_VALUE_WIDTH, 3840);
-            Set("Service", CONST.REGISTRY_VALUE_ENCRYPTION_SSL_ENABLED, 1);
+            Set("other", "Value", 1);
 
             SCClientManager.Clear();
 

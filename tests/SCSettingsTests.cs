@@ -15,10 +15,10 @@ namespace SConsole.Tests
             Assert.False(SCSettings.IsDiagnosticEnabled());
             Assert.True(SCSettings.IsSpacedeskStartTypeAutomatic());
 
-            Set("Service", CONST.REGISTRY_VALUE_NETWORK_CONNECTION_ENABLED, 0);
-            Set("Service", CONST.REGISTRY_VALUE_ENCRYPTION_SSL_ENABLED, 1);
+            SetAt(CONST.REGISTRY_PATH_SPACEDESK_SETTINGS_SERVICE, CONST.REGISTRY_VALUE_NETWORK_CONNECTION_ENABLED, 0);
+            SetAt(CONST.REGISTRY_PATH_SPACEDESK_SETTINGS_SERVICE, CONST.REGISTRY_VALUE_ENCRYPTION_SSL_ENABLED, 1);
             Set("", CONST.REGISTRY_VALUE_DIAGNOSTIC_ENABLED, 1);
-            Set("Server", CONST.REGISTRY_VALUE_SERVER_START_TYPE, 1);
+            SetAt(CONST.REGISTRY_PATH_SPACEDESK_SETTINGS_SERVER, CONST.REGISTRY_VALUE_SERVER_START_TYPE, 1);
 
             Assert.False(SCSettings.IsLocalAreaNetworkEnabled());
             Assert.False(SCSettings.IsNetworkConnectionEnabled());
@@ -30,12 +30,12 @@ namespace SConsole.Tests
         [Fact]
         public void DelaysAreReadInSecondsWithMinusOneForInfinite()
         {
-            Set("Service", CONST.REGISTRY_VALUE_CONNECTION_LOSS_DELAY_MS, 2500);
+            SetAt(CONST.REGISTRY_PATH_SPACEDESK_SETTINGS_SERVICE, CONST.REGISTRY_VALUE_CONNECTION_LOSS_DELAY_MS, 2500);
             Set("", CONST.REGISTRY_VALUE_VIDEOWALL_DISCONNECT_DELAY, 7);
             Assert.Equal(2, SCSettings.ConnectionLossDelayGet(CONST.SPACEDESK_DEFAULT_DISCONNECT_DELAY));
             Assert.Equal(7, SCSettings.ConnectionCloseDelayGet(0));
 
-            Set("Service", CONST.REGISTRY_VALUE_CONNECTION_LOSS_DELAY_MS, unchecked((int)0xFFFFFFFF));
+            SetAt(CONST.REGISTRY_PATH_SPACEDESK_SETTINGS_SERVICE, CONST.REGISTRY_VALUE_CONNECTION_LOSS_DELAY_MS, unchecked((int)0xFFFFFFFF));
             Set("", CONST.REGISTRY_VALUE_VIDEOWALL_DISCONNECT_DELAY, -1);
             Assert.Equal(-1, SCSettings.ConnectionLossDelayGet(CONST.SPACEDESK_DEFAULT_DISCONNECT_DELAY));
             Assert.Equal(-1, SCSettings.ConnectionCloseDelayGet(0));
@@ -44,28 +44,29 @@ namespace SConsole.Tests
         [Fact]
         public void MissingDelaysAreWrittenWithTheDefaultInTheirUnit()
         {
-            Microsoft.Win32.Registry.LocalMachine.CreateSubKey(Settings + @"\Service").Dispose();
+            Microsoft.Win32.Registry.LocalMachine.CreateSubKey(Settings).Dispose();
+            Microsoft.Win32.Registry.LocalMachine.CreateSubKey(CONST.REGISTRY_PATH_SPACEDESK_SETTINGS_SERVICE).Dispose();
             Assert.Equal(3, SCSettings.ConnectionCloseDelayGet(3));
             Assert.Equal(3, Get("", CONST.REGISTRY_VALUE_VIDEOWALL_DISCONNECT_DELAY));
 
             Assert.Equal(10, SCSettings.ConnectionLossDelayGet(10));
-            Assert.Equal(10000, Get("Service", CONST.REGISTRY_VALUE_CONNECTION_LOSS_DELAY_MS));
+            Assert.Equal(10000, GetAt(CONST.REGISTRY_PATH_SPACEDESK_SETTINGS_SERVICE, CONST.REGISTRY_VALUE_CONNECTION_LOSS_DELAY_MS));
             Assert.Equal(10, SCSettings.ConnectionLossDelayGet(5));
         }
 
         [Fact]
         public void ClearRemovesTheFeatureFlags()
         {
-            Set("Service", CONST.REGISTRY_VALUE_ENCRYPTION_SSL_ENABLED, 1);
-            Set("Service", CONST.REGISTRY_VALUE_NETWORK_CONNECTION_ENABLED, 0);
-            Set("Service", CONST.REGISTRY_VALUE_CONNECTION_LOSS_DELAY_MS, 5000);
+            SetAt(CONST.REGISTRY_PATH_SPACEDESK_SETTINGS_SERVICE, CONST.REGISTRY_VALUE_ENCRYPTION_SSL_ENABLED, 1);
+            SetAt(CONST.REGISTRY_PATH_SPACEDESK_SETTINGS_SERVICE, CONST.REGISTRY_VALUE_NETWORK_CONNECTION_ENABLED, 0);
+            SetAt(CONST.REGISTRY_PATH_SPACEDESK_SETTINGS_SERVICE, CONST.REGISTRY_VALUE_CONNECTION_LOSS_DELAY_MS, 5000);
 
             SCSettings.Clear();
 
             Assert.False(SCSettings.IsEncryptionEnabled());
             Assert.True(SCSettings.IsNetworkConnectionEnabled());
-            Assert.Null(Get("Service", CONST.REGISTRY_VALUE_ENCRYPTION_SSL_ENABLED));
-            Assert.Equal(5000, Get("Service", CONST.REGISTRY_VALUE_CONNECTION_LOSS_DELAY_MS));
+            Assert.Null(GetAt(CONST.REGISTRY_PATH_SPACEDESK_SETTINGS_SERVICE, CONST.REGISTRY_VALUE_ENCRYPTION_SSL_ENABLED));
+            Assert.Equal(5000, GetAt(CONST.REGISTRY_PATH_SPACEDESK_SETTINGS_SERVICE, CONST.REGISTRY_VALUE_CONNECTION_LOSS_DELAY_MS));
         }
 
         [Fact]

@@ -28,15 +28,25 @@ namespace SConsole.Tests
         /// </summary>
         protected static void Set(string strSubKey, string strName, object Value)
         {
-            using (RegistryKey key = Registry.LocalMachine.CreateSubKey(strSubKey.Length == 0 ? Settings : Settings + @"\" + strSubKey))
+            SetAt(strSubKey.Length == 0 ? Settings : Settings + @"\" + strSubKey, strName, Value);
+        }
+
+        protected static object Get(string strSubKey, string strName)
+        {
+            return GetAt(strSubKey.Length == 0 ? Settings : Settings + @"\" + strSubKey, strName);
+        }
+
+        protected static void SetAt(string strKeyPath, string strName, object Value)
+        {
+            using (RegistryKey key = Registry.LocalMachine.CreateSubKey(strKeyPath))
             {
                 key.SetValue(strName, Value);
             }
         }
 
-        protected static object Get(string strSubKey, string strName)
+        protected static object GetAt(string strKeyPath, string strName)
         {
-            using (RegistryKey key = Registry.LocalMachine.OpenSubKey(strSubKey.Length == 0 ? Settings : Settings + @"\" + strSubKey))
+            using (RegistryKey key = Registry.LocalMachine.OpenSubKey(strKeyPath))
             {
                 return key == null ? null : key.GetValue(strName);
             }
