@@ -95,10 +95,11 @@ namespace SConsole
         public static string SPACEDESK_DEVICE_NAME_ANDROID_CONTROL = "spacedesk Android Control";
         public static string SPACEDESK_DEVICE_NAME_ANDROID_USB = "spacedesk Android USB";
         /// <summary>
-        /// Manufacturer names the vendor's devices report through WMI.
+        /// Manufacturer names the vendor's devices report through WMI, as the older console
+        /// compared them.
         /// </summary>
         public static string ZENMELIX = "zenmelix";
-        public static string ZENMELIX_GMBH = "zenmelix GmbH";
+        public static string ZENMELIX_GMBH = "zenmelix UG (haftungsbeschränkt)";
         // Registry value names
         public static string REGISTRY_VALUE_SERVER_START_TYPE = "ServerStartType";
         public static string REGISTRY_VALUE_ANDROID_USB_CONTROL = "AndroidUsbControlEnabled";
