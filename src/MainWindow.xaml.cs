@@ -292,10 +292,11 @@ namespace spacedeskConsole
                         {
                             strDownloadPage = Client.GetStringAsync(CONST.URL_SPACEDESK_DOWNLOAD_PAGE).Result;
                         }
+                        string strWebVersion = SCUtil.GetVersionString(strDownloadPage);
                         string strDownloadURL = SCUtil.DownloadURLGet();
-                        if (SCUtil.IsVersionNewer(strDownloadPage, SCSettings.spacedeskLocalVersionGet()) && 0 < strDownloadURL.Length)
+                        if (SCUtil.IsVersionNewer(strWebVersion, SCSettings.spacedeskLocalVersionGet()) && 0 < strDownloadURL.Length)
                         {
-                            Dispatcher.BeginInvoke(new Action(() => PrivateDownloadOffer(SCUtil.GetVersionString(strDownloadPage), strDownloadURL)));
+                            Dispatcher.BeginInvoke(new Action(() => PrivateDownloadOffer(strWebVersion, strDownloadURL)));
                         }
                     }
                     catch (Exception ex) { SCUtil.DebugTrace("EXCEPTION: MainWindow.WebVersionCheck - " + ex.Message); }
