@@ -31,10 +31,11 @@ namespace spacedeskConsole
                 {
                     SCSettings.spacedeskServerStartStop(bStart);
                     // The pending flag is cleared through the dispatcher, so it is only written
-                    // back on the UI thread.
+                    // back on the UI thread; the status bar then shows the server's state again.
                     Application.Current.Dispatcher.BeginInvoke((Action)(() =>
                     {
                         _model.IsTogglePending = false;
+                        (Application.Current.MainWindow as MainWindow).StatusBarUpdate();
                     }));
                 });
             }   catch( Exception ex )    {    SCUtil.DebugTrace( "EXCEPTION: MainMVCController.ServerStopStart - " + ex.Message );    }

@@ -50,6 +50,10 @@ namespace spacedeskConsole
         private SCInstanceEventNotification m_AppleProcessNotification = null;
         private DispatcherTimer m_ProgressBarTimer = new DispatcherTimer() { Interval = TimeSpan.FromMilliseconds(250) };
         private double m_dProgressBarStep = 0;
+        /// <summary>
+        /// The version last offered; a version is offered once in a run.
+        /// </summary>
+        private string m_strOfferedVersion = String.Empty;
         #endregion
 
         #region Init
@@ -253,11 +257,6 @@ namespace spacedeskConsole
         {
             try
             {
-                if (SCUtil.IsWindowInPrimary(this))
-                {
-                    return;
-                }
-
                 WIN32.Struct.RECT rcWork = SCUtil.GetMonitorInfo(this).rcWork;
                 Matrix FromDevice = PresentationSource.FromVisual(this).CompositionTarget.TransformFromDevice;
                 Rect WorkArea = new Rect(FromDevice.Transform(new Point(rcWork.Left, rcWork.Top)), FromDevice.Transform(new Point(rcWork.Right, rcWork.Bottom)));
@@ -311,13 +310,22 @@ namespace spacedeskConsole
         {
             try
             {
+                // Checks after a burst of network events find the same version; it is asked once.
+                if (strWebVersion == m_strOfferedVersion)
+                {
+                    return;
+                }
+                m_strOfferedVersion = strWebVersion;
                 if (MessageBoxResult.Yes != MessageBox.Show("Version " + strWebVersion + " is available.\nDo you want to download and install it now?",
                     "Driver Console", MessageBoxButton.YesNo, MessageBoxImage.Question))
                 {
                     return;
                 }
 
-                string strSetupPath = CONST.SP_PATH_DOWNLOAD_DEFAULT + @"\" + Path.GetFileName(strDownloadURL);
+                // Named with the architecture of the download ("..._64.msi") and the offered
+                // version, so a file on disk is only taken for the version it holds.
+                string strSetupPath = CONST.SP_PATH_DOWNLOAD_DEFAULT + @"\" + CONST.SP_SPACEDESK_WIN10_MSI_NAME
+                    .Replace("XX", Path.GetFileNameWithoutExtension(strDownloadURL).Split('_').Last()).Replace("YYYY", strWebVersion);
                 SCDlgDownloader Downloader = new SCDlgDownloader(strSetupPath) { Owner = this };
                 // An earlier download is offered for install at once.
                 if (File.Exists(strSetupPath))

@@ -316,13 +316,13 @@ namespace spacedeskConsole
                     PrivateOnItemSelect(item.Uid);
                 }
                 
-                // A restart that asked to show diagnostics opens that page once; the flag is
-                // cleared so later updates do not jump back to it.
+                // A restart that asked to show diagnostics selects that node once, so its page
+                // opens through the selection and later updates reload it; the flag is cleared.
                 if (m_MainWindow.m_bRestartAsAdminArgShowDiag)
                 {
                     TreeViewItem diagnostics = m_LeafItemDiagnostics as TreeViewItem;
 
-                    PrivateOnItemSelect(diagnostics.Uid);
+                    diagnostics.IsSelected = true;
 
                     m_MainWindow.m_bRestartAsAdminArgShowDiag = false;
                 }               
