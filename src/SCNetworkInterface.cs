@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Net.NetworkInformation;
 using System.Net.Sockets;
+using System.Text.RegularExpressions;
 
 namespace spacedeskConsole
 {
@@ -134,9 +135,11 @@ namespace spacedeskConsole
             try
             {
                 string strList = strConnectionProfileList;
-                if (strList.Contains(strInterfaceAlias))
+                // The whole alias on its line, so "Ethernet 2" listed first is not taken for "Ethernet".
+                Match AliasLine = Regex.Match(strList, @"^InterfaceAlias\s*: " + Regex.Escape(strInterfaceAlias) + @"[ \t]*\r?$", RegexOptions.Multiline);
+                if (AliasLine.Success)
                 {
-                    int ifindex = strList.IndexOf(strInterfaceAlias);
+                    int ifindex = AliasLine.Index;
                     string strNetCat = "NetworkCategory";
                     ifindex = strList.IndexOf(strNetCat, ifindex);
                     ifindex = strList.IndexOf(": ", ifindex);

@@ -86,7 +86,11 @@ namespace spacedeskConsole
                     "5. Click “Save All Information” button (this might take a while to finish).\r\n" +
                     "6. Compress/Zip the folder which contains the logs,\r\n" +
                     "   then send to spacedesk Support forum https://www.vendor-site.example/support-forum/";
-                tbDiagCollectionSteps.Text = tbDiagCollectionSteps.Text + strLine1;
+                // Load runs again on every reload of the page; the steps are shown once.
+                if (!tbDiagCollectionSteps.Text.Contains(strLine1))
+                {
+                    tbDiagCollectionSteps.Text = tbDiagCollectionSteps.Text + strLine1;
+                }
             }
             catch (Exception exc)
             {

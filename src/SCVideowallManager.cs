@@ -345,8 +345,8 @@ namespace spacedeskConsole
                     // equals the selected wall are drawn.
                     if (null != valueWallIndex && iWallIndex == (int)valueWallIndex)
                     {
-                        float width = SCWallRectangle.DimensionCalculate(SCUtilRegistry.RegistryValueGet(RegistryHive.LocalMachine, SConsole.CONST.REGISTRY_PATH_SPACEDESK_SETTINGS + "\\" + clientId, SConsole.CONST.REGISTRY_VALUE_WIDTH).ToString(), strWallWidth, ConnectionsWindow.VideowallRectDefault.Width);
-                        float height = SCWallRectangle.DimensionCalculate(SCUtilRegistry.RegistryValueGet(RegistryHive.LocalMachine, SConsole.CONST.REGISTRY_PATH_SPACEDESK_SETTINGS + "\\" + clientId, SConsole.CONST.REGISTRY_VALUE_HEIGHT).ToString(), strWallHeight, ConnectionsWindow.VideowallRectDefault.Height);
+                        float width = SCWallRectangle.DimensionCalculate(SCUtilRegistry.RegistryValueGet(RegistryHive.LocalMachine, SConsole.CONST.REGISTRY_PATH_SPACEDESK_SETTINGS + "\\" + clientId, SConsole.CONST.REGISTRY_VALUE_WIDTH)?.ToString(), strWallWidth, ConnectionsWindow.VideowallRectDefault.Width);
+                        float height = SCWallRectangle.DimensionCalculate(SCUtilRegistry.RegistryValueGet(RegistryHive.LocalMachine, SConsole.CONST.REGISTRY_PATH_SPACEDESK_SETTINGS + "\\" + clientId, SConsole.CONST.REGISTRY_VALUE_HEIGHT)?.ToString(), strWallHeight, ConnectionsWindow.VideowallRectDefault.Height);
                         // Green means the client is connected and videowall is enabled. Otherwise
                         // the rectangle is grey.
                         Rectangle rcClient = SCWallRectangle.ClientRectCreate(width, height, SCClient.IsConnected(clientId));

@@ -10,14 +10,14 @@ namespace SConsole.Tests
     public class SCNetworkInterfaceTests : TestBase
     {
         [Fact]
-        public void ProfileIsTheWholeNetworkCategoryOfTheAdapter()
+        public void ProfileIsTheWholeNetworkCategoryOfTheAdapterWithTheWholeAlias()
         {
             string strProfiles = "Network Connection Profile\r\n\r\n"
-                + "Name             : Office\r\nInterfaceAlias   : Ethernet\r\nInterfaceIndex   : 12\r\nNetworkCategory  : DomainAuthenticated\r\nIPv4Connectivity : Internet\r\n\r\n"
-                + "Name             : Hotel\r\nInterfaceAlias   : Wi-Fi\r\nInterfaceIndex   : 7\r\nNetworkCategory  : Public\r\nIPv4Connectivity : Internet\r\n";
+                + "Name             : Hotel\r\nInterfaceAlias   : Ethernet 2\r\nInterfaceIndex   : 7\r\nNetworkCategory  : Public\r\nIPv4Connectivity : Internet\r\n\r\n"
+                + "Name             : Office\r\nInterfaceAlias   : Ethernet\r\nInterfaceIndex   : 12\r\nNetworkCategory  : DomainAuthenticated\r\nIPv4Connectivity : Internet\r\n";
 
             Assert.Equal("DomainAuthenticated", SCNetworkInterface.NetProfileGet(strProfiles, "Ethernet"));
-            Assert.Equal("Public", SCNetworkInterface.NetProfileGet(strProfiles, "Wi-Fi"));
+            Assert.Equal("Public", SCNetworkInterface.NetProfileGet(strProfiles, "Ethernet 2"));
             Assert.Equal(string.Empty, SCNetworkInterface.NetProfileGet(strProfiles, "Bluetooth"));
         }
 
