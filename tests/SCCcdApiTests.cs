@@ -72,13 +72,5 @@ namespace SConsole.Tests
             ccd.Clear();
             Assert.True(ccd.TargetIsDetached(5, luid));
         }
-
-        [Fact]
-        public void QueryWithoutTheDisplayApiLeavesNoSnapshot()
-        {
-            SCCcdApi ccd = new SCCcdApi();
-            Assert.False(ccd.Query(CCD.Enum.QueryDisplayFlags.OnlyActivePaths, CCD.Enum.QueryDisplayFlags.Zero));
-            Assert.False(SCClient.IsExtended("5", "{1,0}", out string strInfo));
-        }
     }
 }

@@ -45,12 +45,14 @@ namespace SConsole.Tests
             Client(Guid1, "Tablet", ClientOSType.Android, false);
             Client(Guid2, "Phone", ClientOSType.Android, true);
             Client("client3", "Laptop", ClientOSType.HTML5, false);
+            Set("Wall0", CONST.REGISTRY_VALUE_WIDTH, 3840);
 
             SCClientManager.DeleteAll();
 
             Assert.False(KeyExists(Guid1));
             Assert.True(KeyExists(Guid2));
             Assert.True(KeyExists("client3"));
+            Assert.True(KeyExists("Wall0"));
         }
 
         [Fact]

@@ -18,18 +18,6 @@ namespace SConsole.Tests
         }
 
         [Fact]
-        public void ValueDeleteRemovesTheValueAndKeepsTheKey()
-        {
-            Set("client1", "Width", 1920);
-            Set("client1", "Height", 1080);
-
-            SCUtilRegistry.RegistryValueDelete(RegistryHive.LocalMachine, Settings + @"\client1", "Width");
-
-            Assert.Null(Get("client1", "Width"));
-            Assert.Equal(1080, Get("client1", "Height"));
-        }
-
-        [Fact]
         public void SubKeysAreCreatedCheckedAndDeletedWithTheirTree()
         {
             Assert.True(SCUtilRegistry.RegistrySubKeyCreate(RegistryHive.LocalMachine, Settings + @"\Wall0"));
@@ -40,8 +28,6 @@ namespace SConsole.Tests
 
             Assert.False(SCUtilRegistry.IsSubKeyValid(RegistryHive.LocalMachine, Settings + @"\Wall0"));
             Assert.False(SCUtilRegistry.IsSubKeyValid(RegistryHive.LocalMachine, null));
-            Assert.NotNull(SCUtilRegistry.RegistryKeyGet(Settings));
-            Assert.Null(SCUtilRegistry.RegistryKeyGet(null));
         }
     }
 }

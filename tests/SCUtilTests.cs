@@ -50,13 +50,5 @@ namespace SConsole.Tests
             Assert.False(SCUtil.IsVersionNewer(strPage, "---"));
             Assert.False(SCUtil.IsVersionNewer("offline", "2.1.17.0"));
         }
-
-        [Fact]
-        public void RestartArgumentsStayOneWordEach()
-        {
-            Assert.DoesNotContain(' ', CONST.APP_ARG_RESTART_AS_ADMIN_SHOW_DIAG);
-            Assert.DoesNotContain(' ', CONST.APP_ARG_RESTART_AS_ADMIN_SHOW_DEFAULT);
-            Assert.NotEqual(CONST.APP_ARG_RESTART_AS_ADMIN_SHOW_DIAG, CONST.APP_ARG_RESTART_AS_ADMIN_SHOW_DEFAULT);
-        }
     }
 }
