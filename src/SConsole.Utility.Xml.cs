@@ -16,8 +16,7 @@ namespace spacedeskConsole
     {
         /// <summary>
         /// Creates an empty file when none exists. If the file cannot be parsed, all history files
-        /// are deleted, and m_XmlDocument may be left unloaded, so later lookups throw inside their
-        /// own catch blocks and return defaults.
+        /// are deleted and an empty list is kept in memory, which the next Update saves.
         /// </summary>
         public void Load()
         {
@@ -35,6 +34,8 @@ namespace spacedeskConsole
             {
                 SCUtil.DebugTrace("EXCEPTION: SCUtilXml.Load " + e.Message);
                 Delete();
+                m_XmlDocument = new XmlDocument();
+                m_XmlDocument.AppendChild(m_XmlDocument.CreateElement("DisplayClientList"));
             }
         }
 
@@ -63,7 +64,7 @@ namespace spacedeskConsole
                 for (int i = 0; i < elemList.Count; i++)
                 {
                     XmlNode node = elemList.Item(i);
-                    if (string.Compare(node.FirstChild.InnerText, 0, ClientID, 0, ClientID.Length) == 0)
+                    if (string.Compare(node.FirstChild.InnerText, ClientID) == 0)
                     {
                         XmlNode temp = node.ChildNodes.Item(0);
                         bRet = true;
@@ -102,7 +103,7 @@ namespace spacedeskConsole
                 for (int i = 0; i < elemList.Count; i++)
                 {
                     XmlNode node = elemList.Item(i);
-                    if (string.Compare(node.FirstChild.InnerText, 0, ClientID, 0, ClientID.Length) == 0)
+                    if (string.Compare(node.FirstChild.InnerText, ClientID) == 0)
                     {
                         XmlNode temp = node.ChildNodes.Item(0);
                         m_NodeToReplace = node;
@@ -129,7 +130,7 @@ namespace spacedeskConsole
                 for (int i = 0; i < elemList.Count; i++)
                 {
                     XmlNode node = elemList.Item(i);
-                    if (string.Compare(node.FirstChild.InnerText, 0, ClientID, 0, ClientID.Length) == 0)
+                    if (string.Compare(node.FirstChild.InnerText, ClientID) == 0)
                     {
                         // The fourth sibling after the id text is the connected time.
                         connectedTime = node.ChildNodes.Item(0).NextSibling.NextSibling.NextSibling.NextSibling.InnerText;
@@ -155,7 +156,7 @@ namespace spacedeskConsole
                 for (int i = 0; i < elemList.Count; i++)
                 {
                     XmlNode node = elemList.Item(i);
-                    if (string.Compare(node.FirstChild.InnerText, 0, ClientID, 0, ClientID.Length) == 0)
+                    if (string.Compare(node.FirstChild.InnerText, ClientID) == 0)
                     {
                         // The fifth sibling is the disconnected time.
                         disconnectedTime = node.ChildNodes.Item(0).NextSibling.NextSibling.NextSibling.NextSibling.NextSibling.InnerText;
@@ -216,8 +217,7 @@ namespace spacedeskConsole
                 for (int i = 0; i < elemList.Count; i++)
                 {
                     XmlNode node = elemList.Item(i);
-                    // Unlike the other lookups, this one needs an exact match. It is true only
-                    // when IsConnected is "1".
+                    // True only when IsConnected is "1".
                     if (string.Compare(ClientID, node.FirstChild.InnerText) == 0)
                     {
                         string status = node.ChildNodes.Item(0).NextSibling.NextSibling.NextSibling.InnerText;

@@ -19,6 +19,8 @@ namespace SConsole.Tests
             SCUtilXml xml = new SCUtilXml();
             xml.Load();
             Assert.True(File.Exists(CONST.XML_FILE_PATH));
+            xml.FindByClientID("client10");
+            xml.Update("client10", "{99,0}", "7", false, false);
             Assert.False(xml.FindByClientID("client1"));
             xml.Update("client1", "{1234,0}", "4353", true, false);
 
@@ -40,7 +42,7 @@ namespace SConsole.Tests
             xml.Load();
             Assert.False(xml.FindStatusByClientID("client1"));
             Assert.NotEqual("0", xml.FindDisconnectedTimeByClientID("client1"));
-            Assert.Single(System.Xml.Linq.XDocument.Load(CONST.XML_FILE_PATH).Root.Elements("ClientID"));
+            Assert.Single(System.Xml.Linq.XDocument.Load(CONST.XML_FILE_PATH).Root.Elements("ClientID"), e => ((System.Xml.Linq.XText)e.FirstNode).Value == "client1");
             Assert.Contains("<DisconnectType>Error: Connection Loss</DisconnectType>", File.ReadAllText(CONST.XML_FILE_PATH));
         }
 
