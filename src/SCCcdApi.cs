@@ -234,8 +234,8 @@ namespace spacedeskConsole
             return bRet;
         }
         /// <summary>
-        /// Only the low 24 bits of the path's target id are compared, and bit 0 of the path flags
-        /// must be set for the path to count as active.
+        /// Only the low 24 bits of the path's target id are compared, on the same adapter, and bit 0
+        /// of the path flags must be set for the path to count as active.
         /// </summary>
         private Boolean PrivatePathContainsActiveTarget(DisplayConfigPathInfo Path, UInt32 TargetId, LUID AdapterLuid)
         {
@@ -243,6 +243,7 @@ namespace spacedeskConsole
             try
             {
                 if (   (TargetId == (Path.targetInfo.id & 0x00FFFFFF) )
+                && (AdapterLuid.LowPart == Path.targetInfo.adapterId.LowPart) && (AdapterLuid.HighPart == Path.targetInfo.adapterId.HighPart)
                 && (1 == (0x00000001 & ((UInt32)Path.flags))))
                 {   bRet = true;    }
             }

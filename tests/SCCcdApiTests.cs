@@ -56,8 +56,10 @@ namespace SConsole.Tests
         public void TargetsAreExtendedDuplicatedOrDetached()
         {
             CCD.Struct.LUID luid = new CCD.Struct.LUID();
+            CCD.Struct.DisplayConfigPathInfo otherAdapter = Path(9, 2, 3);
+            otherAdapter.targetInfo.adapterId.LowPart = 1;
             SCCcdApi ccd = Snapshot(
-                new[] { Path(5, 0, 1), Path(6, 2, 3), Path(7, 2, 3) },
+                new[] { Path(5, 0, 1), Path(6, 2, 3), Path(7, 2, 3), otherAdapter },
                 new[] { Source(1920, 0), Target(), Source(0, 0), Target() });
             string strInfo;
 
@@ -68,6 +70,7 @@ namespace SConsole.Tests
             Assert.True(ccd.TargetIsDuplicated(6, luid, out strInfo));
             Assert.False(ccd.TargetIsDetached(6, luid));
             Assert.True(ccd.TargetIsDetached(8, luid));
+            Assert.True(ccd.TargetIsDetached(9, luid));
 
             ccd.Clear();
             Assert.True(ccd.TargetIsDetached(5, luid));
