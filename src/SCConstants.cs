@@ -249,7 +249,12 @@ namespace SConsole
 
         // PATH
         public static string SP_PATH_PUBLIC = @"C:\Users\Public\";
-        public static string SP_PATH_DOWNLOAD_DEFAULT = SP_PATH_PUBLIC + @"Downloads";
+        /// <summary>
+        /// The user's own folders: what the console downloads and then runs, and the scripts it
+        /// writes and then runs, stay where no other user can change them in between.
+        /// </summary>
+        public static string SP_PATH_DOWNLOAD_DEFAULT = System.Environment.GetFolderPath(System.Environment.SpecialFolder.UserProfile) + @"\Downloads";
+        public static string SP_PATH_TEMP = Path.GetTempPath();
         public static string SP_PATH_DEBUGVIEW_EXE = SP_PATH_DOWNLOAD_DEFAULT + @"\DebugView\Dbgview.exe";
         public static string SP_PATH_DEBUGVIEW_LOG = SP_PATH_DOWNLOAD_DEFAULT + @"\Debugview.log";
         public static string XML_FILE_PATH = SP_PATH_PUBLIC + @"spacedesklist.xml";
@@ -276,14 +281,13 @@ namespace SConsole
         public static string SP_PATH_SPACEDESK_CONFIG_DUMP = System.Environment.SystemDirectory + @"\config\systemprofile\AppData\Local\CrashDumps";
 
         /// <summary>
-        /// The drive root is taken from the system directory, so on a machine installed to D: this
-        /// yields D:\Windows\system32\logman.exe; it assumes the Windows folder sits directly under
-        /// that root.
+        /// Taken from the system and Windows folders, so on a machine installed to D:\WINNT this
+        /// yields D:\WINNT\system32\logman.exe.
         /// </summary>
-        public static string SP_BIN_LOGMAN { get { return Path.GetPathRoot(System.Environment.SystemDirectory) + @"Windows\system32\logman.exe"; } }
-        public static string SP_BIN_DXDIAG { get { return Path.GetPathRoot(System.Environment.SystemDirectory) + @"Windows\system32\dxdiag.exe"; } }
-        public static string SP_LOG_PATH_SETUPAPIDEV { get { return Path.GetPathRoot(System.Environment.SystemDirectory) + @"Windows\INF\setupapi.dev.log"; } }
-        public static string SP_PATH_MINIDUMP { get { return Path.GetPathRoot(System.Environment.SystemDirectory) + @"Windows\Minidump"; } }
+        public static string SP_BIN_LOGMAN { get { return System.Environment.SystemDirectory + @"\logman.exe"; } }
+        public static string SP_BIN_DXDIAG { get { return System.Environment.SystemDirectory + @"\dxdiag.exe"; } }
+        public static string SP_LOG_PATH_SETUPAPIDEV { get { return System.Environment.GetFolderPath(System.Environment.SpecialFolder.Windows) + @"\INF\setupapi.dev.log"; } }
+        public static string SP_PATH_MINIDUMP { get { return System.Environment.GetFolderPath(System.Environment.SpecialFolder.Windows) + @"\Minidump"; } }
 
         // Windows event trace for spacedesk driver use wpp
         public static string SP_CMD_WPP_TRACE_ON_IDDCX = @"create trace IDDCXTrace -o " + SP_WPP_LOGFILE_NAME_IDDCX + " -ets -ow -mode sequential -p {5ddc8611-bcd7-49f6-a44e-29ddc9e028a4} 0xFFFFFFFF 0xFF";

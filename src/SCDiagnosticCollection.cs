@@ -13,7 +13,7 @@ namespace spacedeskConsole
         bool m_IsDiagCollectionStarted = false;
         bool m_bIsDebugViewExisted = false;
         bool m_bIsDriverLogsAvaialable = false;
-        string m_DbgviewSelectedDownloadPath = "C:\\Users\\Public\\Downloads";
+        string m_DbgviewSelectedDownloadPath = Environment.GetFolderPath(Environment.SpecialFolder.UserProfile) + "\\Downloads";
         string m_DbgviewExePath = string.Empty;
 
         public SCDiagnosticCollection(MainWindow WndMain)
@@ -39,11 +39,11 @@ namespace spacedeskConsole
                     SCUtilConsole.spacedeskServerStartStop(false);
 
                     // run Debugview
-                    string strCommandScriptPath = "C:\\Users\\Public\\spacedeskserverdebuggingOn.cmd";
+                    string strCommandScriptPath = System.IO.Path.GetTempPath() + "spacedeskserverdebuggingOn.cmd";
                     string strRunCommand = "";
                     strRunCommand += "REG ADD HKLM\\SYSTEM\\CurrentControlSet\\Services\\spacedeskService /v DebugLevelAL /t REG_DWORD /d 1 /f\nREG ADD HKLM\\SYSTEM\\CurrentControlSet\\Services\\spacedeskService /v DebugLevelSE /t REG_DWORD /d 3 /f\nREG ADD HKLM\\SYSTEM\\CurrentControlSet\\Services\\spacedeskService /v DebugLevelSN /t REG_DWORD /d 3 /f\nREG ADD HKLM\\SYSTEM\\CurrentControlSet\\Services\\spacedeskService /v DebugLevel /t REG_DWORD /d 1 /f\nREG ADD HKLM\\SYSTEM\\CurrentControlSet\\Services\\spacedeskService /v DebugLevelST /t REG_DWORD /d 1 /f\nREG ADD HKLM\\SYSTEM\\CurrentControlSet\\Services\\spacedeskService /v DebugLevelSLI /t REG_DWORD /d 1 /f\n";
                     string strDbgviewOutput = m_DbgviewSelectedDownloadPath + "\\Debugview.log";
-                    strRunCommand += "start " + m_DbgviewExePath + " /t /o /g /l " + strDbgviewOutput + "\n";
+                    strRunCommand += "start \"\" \"" + m_DbgviewExePath + "\" /t /o /g /l \"" + strDbgviewOutput + "\"\n";
                     System.IO.File.WriteAllText(strCommandScriptPath, strRunCommand);
                     if (System.IO.File.Exists(strCommandScriptPath))
                     {
@@ -80,6 +80,11 @@ namespace spacedeskConsole
             catch (Exception ex)
             {
                 Console.WriteLine("Exception: SCDiagnosticCollection.Start - {0}", ex.Message);
+                m_MainWindow.BtnStartDiagnostics.IsEnabled = true;
+                if (m_bIsDebugViewExisted && m_bCollectWithDebugView)
+                {
+                    SCUtilConsole.spacedeskServerStartStop(true);
+                }
                 return false;
             }
         }
@@ -112,8 +117,8 @@ namespace spacedeskConsole
                 // stop Debugview
                 if (m_bIsDebugViewExisted && m_bCollectWithDebugView)
                 {
-                    string strCommandScriptPath = "C:\\Users\\Public\\spacedeskserverdebuggingOff.cmd";
-                    string strRunCommand = m_DbgviewExePath + " /q\n";
+                    string strCommandScriptPath = System.IO.Path.GetTempPath() + "spacedeskserverdebuggingOff.cmd";
+                    string strRunCommand = "\"" + m_DbgviewExePath + "\" /q\n";
                     strRunCommand += "REG DELETE HKLM\\SYSTEM\\CurrentControlSet\\Services\\spacedeskService /v DebugLevelAL /f\nREG DELETE HKLM\\SYSTEM\\CurrentControlSet\\Services\\spacedeskService /v DebugLevelSE /f\nREG DELETE HKLM\\SYSTEM\\CurrentControlSet\\Services\\spacedeskService /v DebugLevelSN /f\nREG DELETE HKLM\\SYSTEM\\CurrentControlSet\\Services\\spacedeskService /v DebugLevel /f\nREG DELETE HKLM\\SYSTEM\\CurrentControlSet\\Services\\spacedeskService /v DebugLevelST /f\nREG DELETE HKLM\\SYSTEM\\CurrentControlSet\\Services\\spacedeskService /v DebugLevelSLI /f\n";
                     System.IO.File.WriteAllText(strCommandScriptPath, strRunCommand);
                     if (System.IO.File.Exists(strCommandScriptPath))
@@ -380,7 +385,7 @@ namespace spacedeskConsole
                 if (System.IO.File.Exists(strFilename))
                 {
                     string execPath = "cmd.exe";
-                    string strCommandParms = "/c copy /Y " + strFilename + " \"" + strCollectedRuntimeDiagnosticDir + "\"";
+                    string strCommandParms = "/c copy /Y \"" + strFilename + "\" \"" + strCollectedRuntimeDiagnosticDir + "\"";
                     SCUtilConsole.CommandProcessExecute(execPath, strCommandParms, true, true);
                     m_MainWindow.TbDiagStatus.Text += "\nCopying Debugview log file.. " + strFilename;
                     m_MainWindow.TbDiagStatus.ScrollToEnd();
@@ -441,7 +446,7 @@ namespace spacedeskConsole
                         string strDestinationPath = m_DbgviewSelectedDownloadPath + "\\DebugView.zip";
 
                         string strURL = null;
-                        var Client = new System.Net.WebClient();
+                        using var Client = new System.Net.WebClient();
                         strURL = strDebugViewUrl + "DebugView.zip";
                         m_MainWindow.TbDiagStatus.Text += ("\nDownloading DebugView from " + strURL);
                         m_MainWindow.TbDiagStatus.ScrollToEnd();
@@ -464,6 +469,8 @@ namespace spacedeskConsole
             catch (Exception ex)
             {
                 Console.WriteLine("SPDiagInfo.DriverLogStop exception! {0} \n", ex.Message);
+                m_MainWindow.TbDiagStatus.Text += ("\nException: DebugViewGet " + ex.Message);
+                m_MainWindow.TbDiagStatus.ScrollToEnd();
             }
 
             return strFilePath;

@@ -150,10 +150,15 @@ namespace spacedeskConsole
 
                             ((IProgress<HttpDownloadProgress>)progress).Report(new HttpDownloadProgress
                             {
-                                ProgressPercentage = (int)((double)totalRead / response.Content.Headers.ContentLength.Value * 100.0),
-                                ContentLength = response.Content.Headers.ContentLength.Value,
+                                ProgressPercentage = (int)((double)totalRead / (response.Content.Headers.ContentLength ?? long.MaxValue) * 100.0),
+                                ContentLength = response.Content.Headers.ContentLength,
                                 BytesRead = totalRead
                             });
+                        }
+                        // Without a content length no chunk completes the download; the end of the stream does.
+                        if (null == response.Content.Headers.ContentLength)
+                        {
+                            ((IProgress<HttpDownloadProgress>)progress).Report(new HttpDownloadProgress { ProgressPercentage = 100, ContentLength = totalRead, BytesRead = totalRead });
                         }
                     }
                 }
@@ -169,11 +174,17 @@ namespace spacedeskConsole
             catch (HttpRequestException ex)
             {
                 TbStatus.Text = "Download Error: " + ex.Message.ToString();
+                BtnDownloadCancel.IsEnabled = false;
+                BtnDownloadAction.IsEnabled = true;
                 BtnDownloadAction.Content = "Close";
             }
             catch (Exception ex)
             {
                 SCUtil.DebugTrace("EXCEPTION: SCDlgDownloader.DownloadStart_! " + ex.Message);
+                TbStatus.Text = "Download Error: " + ex.Message;
+                BtnDownloadCancel.IsEnabled = false;
+                BtnDownloadAction.IsEnabled = true;
+                BtnDownloadAction.Content = "Close";
             }
         }
 

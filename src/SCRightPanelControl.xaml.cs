@@ -215,7 +215,7 @@ namespace spacedeskConsole
 
 					// The display-settings script runs only after the driver connector keys and
 					// the spacedesk keys have been removed.
-					string strScriptPath = CONST.SP_PATH_PUBLIC + "cleardisplaysettings.cmd";
+					string strScriptPath = CONST.SP_PATH_TEMP + "cleardisplaysettings.cmd";
 					SCUtil.CommandTempExecute(strScriptPath, CONST.SP_CMD_DISPLAY_SETTINGS_CLEAR, true);
 
 					SCUtil.DebugTrace("Clear Windows Display Settings clicked! ");
@@ -320,7 +320,7 @@ namespace spacedeskConsole
 				bool bStartType = CBServerStartType.IsChecked.GetValueOrDefault();
 				// The registry start type is written only if the command reports success, so a
 				// failed change leaves the stored value as it was.
-				if (SCUtil.CommandTempExecute(CONST.SP_PATH_PUBLIC + "TempSpacedeskConfig.cmd",
+				if (SCUtil.CommandTempExecute(CONST.SP_PATH_TEMP + "TempSpacedeskConfig.cmd",
 					(bStartType == true) ? CONST.SP_CMD_SERVER_STARTMODE_AUTO : CONST.SP_CMD_SERVER_STARTMODE_MANUAL,
 					false))
 				{

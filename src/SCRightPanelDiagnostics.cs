@@ -277,7 +277,7 @@ namespace spacedeskConsole
         {
             try
             {
-                System.Diagnostics.Process.Start(SConsole.CONST.PROC_NAME_EXPLORER, SConsole.CONST.SP_PATH_DOWNLOAD_DEFAULT);
+                System.Diagnostics.Process.Start(SConsole.CONST.PROC_NAME_EXPLORER, "\"" + SConsole.CONST.SP_PATH_DOWNLOAD_DEFAULT + "\"");
             }
             catch (Exception exc)
             {
@@ -382,7 +382,7 @@ namespace spacedeskConsole
 
                     // Launch DebugView.exe and start capturing debugprint messages
                     // <path to file>\Dbgview.exe /t /o /g /l dbgview.log
-                    strCmds += "start " + CONST.SP_PATH_DEBUGVIEW_EXE + " /t /o /g /l " + CONST.SP_PATH_DEBUGVIEW_LOG + " \n";
+                    strCmds += "start \"\" \"" + CONST.SP_PATH_DEBUGVIEW_EXE + "\" /t /o /g /l \"" + CONST.SP_PATH_DEBUGVIEW_LOG + "\" \n";
                     strCmds += CONST.SP_BIN_LOGMAN + " " + CONST.SP_CMD_WPP_TRACE_ON_IDDCX + " \n";
                     strCmds += CONST.SP_BIN_LOGMAN + " " + CONST.SP_CMD_WPP_TRACE_ON_IDDCX_WIN + " \n";
                     strCmds += CONST.SP_BIN_LOGMAN + " " + CONST.SP_CMD_WPP_TRACE_ON_HID + " \n";
@@ -391,7 +391,7 @@ namespace spacedeskConsole
                     strCmds += CONST.SP_BIN_LOGMAN + " " + CONST.SP_CMD_WPP_TRACE_ON_ANDROIDCONTROL + " \n";
                     strCmds += CONST.SP_BIN_LOGMAN + " " + CONST.SP_CMD_WPP_TRACE_ON_ANDROIDUSB + " \n";
 
-                    string strTempCmds = CONST.SP_PATH_PUBLIC + @"spacedeskDebugStart.cmd";
+                    string strTempCmds = CONST.SP_PATH_TEMP + @"spacedeskDebugStart.cmd";
                     File.WriteAllText(strTempCmds, strCmds);
 
                     if (true == File.Exists(strTempCmds))
@@ -436,7 +436,7 @@ namespace spacedeskConsole
 
                 if ((true == File.Exists(CONST.SP_PATH_DEBUGVIEW_EXE)) && (true == SCUtil.IsProcessRunning(CONST.SERVICE_DEBUGVIEW)))
                 {
-                    string strTempCmds = CONST.SP_PATH_PUBLIC + @"spacedeskDebugStop.cmd";
+                    string strTempCmds = CONST.SP_PATH_TEMP + @"spacedeskDebugStop.cmd";
 
                     string strCmds = CONST.SP_CMD_SERVER_DEBUG_TRACE_OFF;
                     strCmds += SConsole.CONST.SP_BIN_LOGMAN + " " + CONST.SP_CMD_WPP_TRACE_OFF_IDDCX + " \n";
@@ -800,12 +800,12 @@ namespace spacedeskConsole
                 if ("0" != strOut)
                 {
                     string strFrom = CONST.SP_BIN_DXDIAG + " /dontskip /whql:off /t " + strSavedLogFilePath;
-                    SCUtil.CommandTempExecute(CONST.SP_PATH_PUBLIC + "temp_save_dxdiag.cmd", strFrom);
+                    SCUtil.CommandTempExecute(CONST.SP_PATH_TEMP + "temp_save_dxdiag.cmd", strFrom);
 
                     // file not created ... create explicitly for debug purposes
-                    if (false == File.Exists(strSavedLogFilePath))
+                    if (false == File.Exists(strSavedLogFilePath.Replace("\"", string.Empty)))
                     {
-                        File.WriteAllText(strSavedLogFilePath, "------ Failed to save system's dxdiag info ------\n");
+                        File.WriteAllText(strSavedLogFilePath.Replace("\"", string.Empty), "------ Failed to save system's dxdiag info ------\n");
                     }
                 }
                 strMsgBox = "Saved " + strSavedLogFilePath;
@@ -949,7 +949,7 @@ namespace spacedeskConsole
                     if (false == File.Exists(strZipPath))
                     {
                         string strDownloadLink = CONST.URL_SYSINTERNALS_DOWNLAOD_PATH;
-                        WebClient webClient = new WebClient();
+                        using WebClient webClient = new WebClient();
                         PrivateStatusDisplay("Downloading DebugView from " + strDownloadLink + CONST.FOLDERNAME_ZIP_DEBUGVIEW);
                         webClient.DownloadFile(strDownloadLink + CONST.FOLDERNAME_ZIP_DEBUGVIEW, strZipPath);
                         PrivateStatusDisplay("DebugView saved in " + CONST.SP_PATH_DOWNLOAD_DEFAULT);
@@ -984,7 +984,7 @@ namespace spacedeskConsole
             }
             catch (Exception exc)
             {
-                PrivateStatusDisplay("Exception: SCRightPanelDiagnostics PrivateStatusDisplay " + strMessage + " - " + exc.Message);
+                SCUtil.DebugTrace("EXCEPTION: SCRightPanelDiagnostics.PrivateStatusDisplay " + strMessage + " - " + exc.Message);
             }
         }
 

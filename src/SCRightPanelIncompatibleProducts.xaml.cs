@@ -144,10 +144,10 @@ namespace spacedeskConsole
         {
             try
             {
-                // The commands are written to a fixed-name script in the public folder and then
-                // run. The message and refresh follow only when this call returns true; otherwise
-                // the click does nothing visible.
-                if (SCUtil.CommandTempExecute(SConsole.CONST.SP_PATH_PUBLIC + "TempUninstallIncompatibleProduct.cmd", strCommand, true))
+                // The commands are written to a fixed-name script in the user's own temporary folder
+                // and then run. The message and refresh follow only when this call returns true;
+                // otherwise the click does nothing visible.
+                if (SCUtil.CommandTempExecute(SConsole.CONST.SP_PATH_TEMP + "TempUninstallIncompatibleProduct.cmd", strCommand, true))
                 {
                     MessageBoxImage image = MessageBoxImage.Asterisk;
                     MessageBoxButton buttons = MessageBoxButton.OK;

@@ -46,8 +46,8 @@ namespace spacedeskConsole
             try 
             {
                 // Clearing here runs on the calling thread; Close also queues a clear through the
-                // dispatcher, which may run after this line, still before the worker's first
-                // append lands.
+                // dispatcher after the old worker has ended, so none of its appends is left behind
+                // that clear.
                 this.TbTroubleshootResult.Text = string.Empty;
                 // All checks run on a worker thread and in this fixed order, and each result is
                 // appended as soon as it is ready, so the report fills in step by step.
@@ -77,10 +77,10 @@ namespace spacedeskConsole
         {
             try
             {
-                this.PrivateResultReset();
-                // Ends the worker after the clear is queued; appends it had already queued can
-                // still run after that clear.
+                // Ends the worker before the clear is queued, so every append it had queued runs
+                // before that clear.
                 SCUtil.ThreadTerminate(ref m_TroubleshootProcessThread);
+                this.PrivateResultReset();
             }
             catch (Exception ex) { SCUtil.DebugTrace("EXCEPTION: SCRightPanelTroubleshoot.Close - " + ex.Message); }
         }
@@ -368,10 +368,9 @@ namespace spacedeskConsole
                 string[] arrspacedeskBins = { spacedeskExePath, spacedeskServicePath, spacedeskConsolePath };
                 foreach (string path in arrspacedeskBins) { if (!File.Exists(path)) { missingspacedeskFiles = true; msg += "  =>" + path + "\n"; } }
 
-                // Built from the root of the system directory plus a fixed
-                // "Windows\system32\drivers", so on "C:\Windows\system32" this gives
-                // "C:\Windows\system32\drivers" whatever the Windows folder is called.
-                string strPath2 = System.IO.Path.GetPathRoot(Environment.SystemDirectory) + "Windows\\system32\\drivers";
+                // The drivers folder under the system directory, e.g. "C:\Windows\system32\drivers",
+                // whatever the Windows folder is called.
+                string strPath2 = Environment.SystemDirectory + "\\drivers";
                 string filterPath = System.IO.Path.Combine(strPath2, SConsole.CONST.SYS_SPACEDESK_BUS);
                 string audioPath = System.IO.Path.Combine(strPath2, SConsole.CONST.SYS_SPACEDESK_AUDIO);
                 string mousePath = System.IO.Path.Combine(strPath2, SConsole.CONST.SYS_SPACEDESK_MOUSE);

@@ -23,7 +23,9 @@ namespace spacedeskConsole
             int iOSBuildVersion = 0;
             string _strSystemInfo = "";
             using (var searcher = new ManagementObjectSearcher("select * from Win32_OperatingSystem"))
-            foreach ( var os in searcher.Get())
+            using (var results = searcher.Get())
+            foreach ( var os in results)
+            using (os)
             {
                 _strSystemInfo += PrivateObjectToStringGet(os["CSName"]) + "\n";
                 _strSystemInfo += PrivateObjectToStringGet(os["Caption"]) + " \n";
@@ -58,7 +60,9 @@ namespace spacedeskConsole
             {
                 string namespaceQuery = "select * from Win32_PnPEntity";
                 using (var searcher = new ManagementObjectSearcher(namespaceQuery))
-                foreach ( var os in searcher.Get() )
+                using (var results = searcher.Get())
+                foreach ( var os in results )
+                using (os)
                 {
                     string _strDeviceStatus = "";
                     // string.Compare here is case-sensitive, so the manufacturer text must match
@@ -160,7 +164,7 @@ namespace spacedeskConsole
         public static string LegacyDriverStatusGet()
         {
             string strDeviceStatus = "\nspacedesk DRIVERS\n------------------------- \n";
-            ServiceController serviceController = new ServiceController("spacedeskHookKmode");
+            using ServiceController serviceController = new ServiceController("spacedeskHookKmode");
             try
             {
                 // This is printed when the kernel-mode .sys file is absent.
@@ -267,7 +271,7 @@ namespace spacedeskConsole
                 }
                 else
                 {
-                    strDeviceStatus += "Status: " + _status + "\n";
+                    strDeviceStatus += "Status: not found!\n";
                 }
             }
             catch
@@ -551,7 +555,7 @@ namespace spacedeskConsole
         public static bool IsSpacedeskServerStarted()
         {
             bool bIsStarted = false;
-            ServiceController serviceController = new ServiceController("spacedeskService");
+            using ServiceController serviceController = new ServiceController("spacedeskService");
             try
             {
                 // Pending states, a paused service and a missing service all report false.
@@ -572,7 +576,7 @@ namespace spacedeskConsole
         {
             try
             {
-                ServiceController serviceController = new ServiceController("spacedeskService");
+                using ServiceController serviceController = new ServiceController("spacedeskService");
                 if (bStart)
                 {
                     // Pending or paused states are left alone. Only Stopped is started and only
@@ -619,7 +623,7 @@ namespace spacedeskConsole
             string strStatus = "";
             try
             {
-                ServiceController serviceController = new ServiceController(strIncompatibleDriverName);
+                using ServiceController serviceController = new ServiceController(strIncompatibleDriverName);
                 if (null != serviceController)
                 {
                     // A service that doesn't exist makes Status throw, and this method returns "".
