@@ -67,7 +67,7 @@ namespace spacedeskConsole
         public static bool IsSpacedeskServerRunning()
         {
             // A missing service throws when Status is read, so it is reported as not running.
-            ServiceController anyService = new ServiceController(SConsole.CONST.SERVICE_NAME_SPACEDESK);
+            using ServiceController anyService = new ServiceController(SConsole.CONST.SERVICE_NAME_SPACEDESK);
             try
             {
                 if (ServiceControllerStatus.Running == anyService.Status)
@@ -193,7 +193,7 @@ namespace spacedeskConsole
                 }
                 else
                 {
-                    ServiceController amdController = new ServiceController(SConsole.CONST.SERVICE_NAME_APPLE_MOBILE_DEVICE_SERVICE);
+                    using ServiceController amdController = new ServiceController(SConsole.CONST.SERVICE_NAME_APPLE_MOBILE_DEVICE_SERVICE);
                     if (ServiceControllerStatus.Running != amdController.Status)
                     {
                         strErrorCode = SConsole.CONST.SP_IOS_USBINFO_SERVICE_TEXT_STOPPED;
@@ -221,7 +221,7 @@ namespace spacedeskConsole
         {
             try
             {
-                ServiceController anyService = new ServiceController(SConsole.CONST.SERVICE_NAME_SPACEDESK);
+                using ServiceController anyService = new ServiceController(SConsole.CONST.SERVICE_NAME_SPACEDESK);
                 // Start is only attempted from Stopped and stop only from Running; in a pending
                 // state nothing is done.
                 if (true == bStart)
@@ -255,7 +255,7 @@ namespace spacedeskConsole
         public static void spacedeskServerStartTypeGet(out string strStartTypeAutomatic)
         {
             strStartTypeAutomatic = string.Empty;
-            ServiceController anyService = new ServiceController(SConsole.CONST.SERVICE_NAME_SPACEDESK);
+            using ServiceController anyService = new ServiceController(SConsole.CONST.SERVICE_NAME_SPACEDESK);
             try
             {
                 // Returns the enum name, such as Automatic or Manual, and stays empty if the
@@ -279,9 +279,9 @@ namespace spacedeskConsole
             {
                 // Only clients whose Volatile ConnectedStatus is exactly "1" are counted; the
                 // names are collected but only the count decides the result.
-                RegistryKey clientKey = SCUtilRegistry.RegistryKeyGet(SConsole.CONST.REGISTRY_PATH_SPACEDESK_SETTINGS);
+                using RegistryKey clientKey = SCUtilRegistry.RegistryKeyGet(SConsole.CONST.REGISTRY_PATH_SPACEDESK_SETTINGS);
                 int nConnectedClient = 0;
-                var subKeys = SCUtilRegistry.RegistryKeyGet(SConsole.CONST.REGISTRY_PATH_SPACEDESK_SETTINGS).GetSubKeyNames();
+                var subKeys = clientKey.GetSubKeyNames();
                 // The array has one slot per subkey, so it cannot overflow; unused slots stay
                 // null.
                 string[] strConnectedClient = new string[clientKey.SubKeyCount];
@@ -311,9 +311,9 @@ namespace spacedeskConsole
         {
             bool hasiOSUSBClientConnected = false;
             try {
-                RegistryKey clientKey = SCUtilRegistry.RegistryKeyGet(SConsole.CONST.REGISTRY_PATH_SPACEDESK_SETTINGS);
+                using RegistryKey clientKey = SCUtilRegistry.RegistryKeyGet(SConsole.CONST.REGISTRY_PATH_SPACEDESK_SETTINGS);
                 int nConnectedClient = 0;
-                var subKeys = SCUtilRegistry.RegistryKeyGet(SConsole.CONST.REGISTRY_PATH_SPACEDESK_SETTINGS).GetSubKeyNames();
+                var subKeys = clientKey.GetSubKeyNames();
                 string[] strConnectedClient = new string[clientKey.SubKeyCount];
                 foreach (var subKey in subKeys)
                 {

@@ -81,7 +81,6 @@ namespace spacedeskConsole
         {
             try
             {
-                bIsDebugTracingEnabled = true;
                 if (bIsDebugTracingEnabled)
                     Trace.WriteLine("[spacedeskConsole]  " + message);
                 else
@@ -151,9 +150,10 @@ namespace spacedeskConsole
             {
                 string strSystemType = string.Empty;
                 
-                System.Management.ManagementClass mc = new System.Management.ManagementClass("Win32_ComputerSystem");
-                System.Management.ManagementObjectCollection moc = mc.GetInstances();
+                using System.Management.ManagementClass mc = new System.Management.ManagementClass("Win32_ComputerSystem");
+                using System.Management.ManagementObjectCollection moc = mc.GetInstances();
                 foreach (System.Management.ManagementObject mo in moc)
+                using (mo)
                 {
                     // Only the first Win32_ComputerSystem instance is read. If there are no
                     // instances, the string stays empty, nothing below matches, and X64 is kept.
@@ -261,7 +261,7 @@ namespace spacedeskConsole
         public static string spacedeskLegacyDriverInfoGet()
         {
             string strInfo = "\nspacedesk DRIVERS\n------------------------- \n";
-            ServiceController sc = new ServiceController(CONST.DRIVER_NAME_SPACEDESK_HOOKKMODE);
+            using ServiceController sc = new ServiceController(CONST.DRIVER_NAME_SPACEDESK_HOOKKMODE);
 
             try
             {
@@ -352,7 +352,7 @@ namespace spacedeskConsole
                 }
                 else
                 {
-                    strInfo += "Status: " + strServiceStatus + "\n";
+                    strInfo += "Status: not found!\n";
                 }
             }
             catch (System.Exception ex)

@@ -299,8 +299,8 @@ namespace spacedeskConsole
                 // the path.
                 string wmipathstr = @"\\" + Environment.MachineName + @"\root\SecurityCenter2";
                 string strQuery = @"SELECT * FROM " + strProductClass;
-                ManagementObjectSearcher managementObjectSearcher = new ManagementObjectSearcher(wmipathstr, strQuery);
-                ManagementObjectCollection managementObjectCollection = managementObjectSearcher.Get();
+                using ManagementObjectSearcher managementObjectSearcher = new ManagementObjectSearcher(wmipathstr, strQuery);
+                using ManagementObjectCollection managementObjectCollection = managementObjectSearcher.Get();
                 // The count starts from the raw number of WMI instances and goes down by one for
                 // each duplicate skipped below, so the title shows distinct products only.
                 int iproductCount = managementObjectCollection.Count;

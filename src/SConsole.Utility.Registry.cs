@@ -55,7 +55,7 @@ namespace spacedeskConsole
                     return false;
                 }
 
-                RegistryKey key = RegistryKey.OpenBaseKey(RegHive, Environment.Is64BitOperatingSystem ? RegistryView.Registry64 : RegistryView.Registry32);
+                using RegistryKey key = RegistryKey.OpenBaseKey(RegHive, Environment.Is64BitOperatingSystem ? RegistryView.Registry64 : RegistryView.Registry32);
                 RegistryKey key2 = key.OpenSubKey(strRegPath, RegistryKeyPermissionCheck.ReadWriteSubTree);
                 if (key2 == null)
                 {
@@ -70,7 +70,10 @@ namespace spacedeskConsole
                     }
                 }
 
-                key2.SetValue(strRegValueName, Value, RegType);
+                using (key2)
+                {
+                    key2.SetValue(strRegValueName, Value, RegType);
+                }
                 return true;
             }
             catch (Exception exception)
@@ -90,10 +93,10 @@ namespace spacedeskConsole
             object obj2 = null;
             try
             {
-                RegistryKey key = RegistryKey.OpenBaseKey(RegHive, Environment.Is64BitOperatingSystem ? RegistryView.Registry64 : RegistryView.Registry32);
+                using RegistryKey key = RegistryKey.OpenBaseKey(RegHive, Environment.Is64BitOperatingSystem ? RegistryView.Registry64 : RegistryView.Registry32);
                 // The read asks only for ExecuteKey rights, which is enough to read values under a
                 // non-admin account.
-                RegistryKey key2 = key.OpenSubKey(strRegPath, RegistryKeyPermissionCheck.ReadSubTree, RegistryRights.ExecuteKey);
+                using RegistryKey key2 = key.OpenSubKey(strRegPath, RegistryKeyPermissionCheck.ReadSubTree, RegistryRights.ExecuteKey);
                 if (key2 != null)
                 {
                     obj2 = key2.GetValue(strRegValueName);
@@ -115,8 +118,8 @@ namespace spacedeskConsole
         {
             try
             {
-                RegistryKey key = RegistryKey.OpenBaseKey(RegHive, Environment.Is64BitOperatingSystem ? RegistryView.Registry64 : RegistryView.Registry32);
-                RegistryKey key2 = key.OpenSubKey(strRegPath, RegistryKeyPermissionCheck.ReadWriteSubTree);
+                using RegistryKey key = RegistryKey.OpenBaseKey(RegHive, Environment.Is64BitOperatingSystem ? RegistryView.Registry64 : RegistryView.Registry32);
+                using RegistryKey key2 = key.OpenSubKey(strRegPath, RegistryKeyPermissionCheck.ReadWriteSubTree);
                 if (key2 == null)
                 {
                     SCUtil.DebugTrace("RegistryValueDelete registry key not found! \n");
@@ -147,8 +150,8 @@ namespace spacedeskConsole
                     return flag;
                 }
 
-                RegistryKey key = RegistryKey.OpenBaseKey(RegHive, Environment.Is64BitOperatingSystem ? RegistryView.Registry64 : RegistryView.Registry32);
-                RegistryKey key2 = key.CreateSubKey(strRegSubKey, RegistryKeyPermissionCheck.ReadWriteSubTree);
+                using RegistryKey key = RegistryKey.OpenBaseKey(RegHive, Environment.Is64BitOperatingSystem ? RegistryView.Registry64 : RegistryView.Registry32);
+                using RegistryKey key2 = key.CreateSubKey(strRegSubKey, RegistryKeyPermissionCheck.ReadWriteSubTree);
                 if (key2 == null)
                 {
                     SCUtil.DebugTrace("RegistrySubKeyCreate registry key " + strRegSubKey + " not created!");
@@ -178,8 +181,8 @@ namespace spacedeskConsole
                     return;
                 }
 
-                RegistryKey key = RegistryKey.OpenBaseKey(RegHive, Environment.Is64BitOperatingSystem ? RegistryView.Registry64 : RegistryView.Registry32);
-                RegistryKey key2 = key.OpenSubKey(strRegKeyPath, RegistryKeyPermissionCheck.ReadWriteSubTree);
+                using RegistryKey key = RegistryKey.OpenBaseKey(RegHive, Environment.Is64BitOperatingSystem ? RegistryView.Registry64 : RegistryView.Registry32);
+                using RegistryKey key2 = key.OpenSubKey(strRegKeyPath, RegistryKeyPermissionCheck.ReadWriteSubTree);
                 if (key2 == null)
                 {
                     SCUtil.DebugTrace("RegistryValueDelete registry key " + strRegKeyName + " not found!");
@@ -188,7 +191,7 @@ namespace spacedeskConsole
 
                 // The existence check comes first because DeleteSubKeyTree throws for a missing
                 // subkey.
-                if (key.OpenSubKey(strRegKeyPath + @"\" + strRegKeyName) != null)
+                if (IsSubKeyValid(RegHive, strRegKeyPath + @"\" + strRegKeyName))
                 {
                     key2.DeleteSubKeyTree(strRegKeyName);
                 }
@@ -213,8 +216,9 @@ namespace spacedeskConsole
                     return false;
                 }
 
-                RegistryKey key = RegistryKey.OpenBaseKey(RegHive, Environment.Is64BitOperatingSystem ? RegistryView.Registry64 : RegistryView.Registry32);
-                return (key.OpenSubKey(SubKeyPathName, RegistryKeyPermissionCheck.ReadSubTree) != null);
+                using RegistryKey key = RegistryKey.OpenBaseKey(RegHive, Environment.Is64BitOperatingSystem ? RegistryView.Registry64 : RegistryView.Registry32);
+                using RegistryKey key2 = key.OpenSubKey(SubKeyPathName, RegistryKeyPermissionCheck.ReadSubTree);
+                return (key2 != null);
             }
             catch
             {
