@@ -25,9 +25,9 @@ namespace spacedeskConsole
         }
         public void NetworkAdapterListUpdate()
         {
-            // The list is cleared outside the lock, and reads in NetworkAdapterListItemStringGet
-            // take no lock.
-            m_ListNetworkAdapter.Clear();
+            // The new list is built aside and swapped in under the lock, which the reads in
+            // NetworkAdapterListItemStringGet take too.
+            List<SConsole.Struct.NetworkAdapterInfo> listNetworkAdapter = new List<SConsole.Struct.NetworkAdapterInfo>();
             // Walks adapters from the last index down, so the list ends up in reverse enumeration
             // order.
             for (int i = (SCNetworkInterface.CountGet() - 1); i > -1; i--)
@@ -49,8 +49,9 @@ namespace spacedeskConsole
                 // Adapters with no name are skipped, so list indices need not match interface
                 // indices.
                 if (String.IsNullOrEmpty(strName)) continue;
-                lock (_lockObj){    m_ListNetworkAdapter.Add( new SConsole.Struct.NetworkAdapterInfo(strName,strGuid,strIPAddress,strIPMask,i64Status,strMacAddress));   }
+                listNetworkAdapter.Add( new SConsole.Struct.NetworkAdapterInfo(strName,strGuid,strIPAddress,strIPMask,i64Status,strMacAddress));
             }
+            lock (_lockObj){    m_ListNetworkAdapter = listNetworkAdapter;   }
         }
         /// <summary>
         /// Returns false past the end of the list, which ends the controller's loop; negative
@@ -59,8 +60,12 @@ namespace spacedeskConsole
         public Boolean NetworkAdapterListItemStringGet(Int32 AdapterListIndex, out String strItemName)
         {
             strItemName = String.Empty;
-            if (AdapterListIndex > m_ListNetworkAdapter.Count - 1) return false;
-            SConsole.Struct.NetworkAdapterInfo    struct_adapter = m_ListNetworkAdapter.ElementAtOrDefault(AdapterListIndex);
+            SConsole.Struct.NetworkAdapterInfo    struct_adapter;
+            lock (_lockObj)
+            {
+                if (AdapterListIndex > m_ListNetworkAdapter.Count - 1) return false;
+                struct_adapter = m_ListNetworkAdapter.ElementAtOrDefault(AdapterListIndex);
+            }
             strItemName = struct_adapter.strIPAddress + " | " + struct_adapter.strName;
             return true;
         }

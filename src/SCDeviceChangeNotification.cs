@@ -74,6 +74,8 @@ namespace spacedeskConsole
                 if (m_DeviceEventWatcher != null)
                 {
                     m_DeviceEventWatcher.Stop();
+                    m_DeviceEventWatcher.EventArrived -= DeviceEventHandler;
+                    m_DeviceEventWatcher.Dispose();
                     m_DeviceEventWatcher = null;
                 }
             }
@@ -98,7 +100,7 @@ namespace spacedeskConsole
 
                     // Comparison is ordinal and case-sensitive, so a name that differs only in
                     // case does not match.
-                    if (String.Compare(mbo["Name"].ToString(), m_strDeviceNameToWatch) == 0)
+                    if (String.Compare(mbo["Name"]?.ToString(), m_strDeviceNameToWatch) == 0)
                     {                     
                         //
                         // Handle Notifier

@@ -91,9 +91,11 @@ namespace spacedeskConsole
             {
                 TreeViewItem   item;
 
-                item = (TreeViewItem)TreeViewMain.SelectedItem;
+                item = (TreeViewItem)sender;
 
-                if (item != null)
+                // The preview event tunnels down through the parent nodes first; a click that lies
+                // within one of this node's children is left to that child's handler.
+                if (item != null && null == ItemsControl.ContainerFromElement(item, e.OriginalSource as DependencyObject))
                 {
                     // Only nodes marked for a context menu get one; the node is selected first so
                     // menu handlers act on it through SelectedItem.
@@ -674,6 +676,7 @@ namespace spacedeskConsole
                 Application.Current.Dispatcher.BeginInvoke(new System.Action(() =>
                 {
                     SCTreeView.ClearItems(m_LeafItemNetAdapters);
+                    m_ListNetworkAdapter.Clear();
                 }));
 
                 string profile = SCNetworkInterface.NetProfileOutputGet();
@@ -935,9 +938,8 @@ namespace spacedeskConsole
             try
             {
                 int iCntConnectedLAN;
-                // A null filter with false requests the total count for all clients, so this LAN
-                // figure also includes USB clients.
-                iCntConnectedLAN = SCClientManager.ConnectionCountGet(null, false);//all count
+                // With false only the clients that are not on USB are counted.
+                iCntConnectedLAN = SCClientManager.ConnectionCountGet(null, false);//LAN count
                 m_LeafItemConnectedLAN = SCTreeView.ItemInitialize(this, SConsole.CONST.PATH_ICON_WIFI, 
                                                                             SConsole.CONST.LEAF_SUB_CONNECTIONS_LAN + "( " + iCntConnectedLAN.ToString() + " connected)",
                                                                             true, false);
