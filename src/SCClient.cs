@@ -121,7 +121,8 @@ namespace spacedeskConsole
                 if (0 == string.Compare(SConsole.CONST.STR_WALL, 0, strClientIdentification, 0, 4, true))
                 {
                     int nWallIndex = int.Parse(strClientIdentification.Substring(4));
-                    string[] subKeyNames = SCUtilRegistry.RegistryKeyGet(SConsole.CONST.REGISTRY_PATH_SPACEDESK_SETTINGS).GetSubKeyNames();
+                    using Microsoft.Win32.RegistryKey settingsKey = SCUtilRegistry.RegistryKeyGet(SConsole.CONST.REGISTRY_PATH_SPACEDESK_SETTINGS);
+                    string[] subKeyNames = settingsKey.GetSubKeyNames();
                     // A wall counts as connected when at least one client subkey (any name not
                     // starting with STR_WALL) has a matching wall index and a volatile connected
                     // status of exactly "1". The search stops at the first such client.

@@ -178,7 +178,7 @@ namespace spacedeskConsole
 
                     string strDisplayMode = SCClient.DisplayModeGet(subkey, true);
 
-                    strList = strList + "   => " + strClientInfo + val.ToString() + " | " + subkey + " (" + strDisplayMode + ")" + "\n";
+                    strList = strList + "   => " + strClientInfo + val + " | " + subkey + " (" + strDisplayMode + ")" + "\n";
                 }
             }
             catch (Exception ex)

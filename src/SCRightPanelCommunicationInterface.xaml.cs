@@ -196,8 +196,9 @@ namespace spacedeskConsole
                             // An audio client holds a second connection. After the audio
                             // connection is removed, the entry that slides into the same index is
                             // taken as that client's other connection, so this relies on the two
-                            // lying next to each other in the list.
-                            if (bAudio)
+                            // lying next to each other in the list; with none after it, the one
+                            // connection is shown alone.
+                            if (bAudio && nListConnectIndex + 1 < listConnections.Count)
                             {
                                 listConnections.RemoveAt(nListConnectIndex);
                                 struTcpConnectionInformation = listConnections.ElementAt(nListConnectIndex);

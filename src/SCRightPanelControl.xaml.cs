@@ -248,7 +248,7 @@ namespace spacedeskConsole
 				{
 					iVal = origVal;
 				}
-				if (iVal <= -2)
+				if ((iVal <= -2) || (int.MaxValue / 1000 < iVal))
 				{
 					iVal = origVal;
 				}

@@ -201,8 +201,8 @@ namespace spacedeskConsole
 
                             // An audio client holds a second connection. The entry after it in the
                             // list is taken as the display connection and shown with the plain
-                            // connected icon; this takes for granted that such an entry follows.
-                            if (IsAudioConnected)
+                            // connected icon; with no entry after it, it is shown alone.
+                            if (IsAudioConnected && idxTCP + 1 < ListTCPConnection.Count)
                             {
                                 ListTCPConnection.RemoveAt(idxTCP);
                                 TcpConnectionInfo = ListTCPConnection.ElementAt(idxTCP);

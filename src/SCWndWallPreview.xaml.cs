@@ -114,7 +114,7 @@ namespace spacedeskConsole
                     // ends up in the catch and skips the redraw.
                     string strCurentWallIndex = SCUtilRegistry.RegistryValueGet(RegistryHive.LocalMachine, SConsole.CONST.REGISTRY_PATH_SPACEDESK_SETTINGS + @"\" + strClientIdentification, SConsole.CONST.REGISTRY_VALUE_WALLINDEX).ToString();
                     if ((0 != string.Compare(m_CurrentClientSelected, strClientIdentification)) || 
-                        (0 != string.Compare(CurrentWallGet(), strCurentWallIndex)))
+                        (0 != string.Compare(CurrentWallGet(), SConsole.CONST.STR_WALL + strCurentWallIndex)))
                     {
                         Initialize(strClientIdentification);
                         return;
